@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Store hook for Amazon builds.
+/// </summary>
+public class PlatformAmazonBehaviour : NorvitiaPlatformMonobehaviour {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Store hook for Blackberry builds.
+/// </summary>
+public class PlatformBlackberryBehaviour : NorvitiaPlatformMonobehaviour {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Store hook for casual portal builds.
+/// </summary>
+public class PlatformCasualPortalBehaviour : NorvitiaPlatformMonobehaviour {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Store hook for Chrome Web Store builds.
+/// </summary>
+public class PlatformChromeWebStoreBehaviour : NorvitiaPlatformMonobehaviour {
+}

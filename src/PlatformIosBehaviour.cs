@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Store hook for iOS builds.
+/// </summary>
+public class PlatformIosBehaviour : NorvitiaPlatformMonobehaviour {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Store hook for Mac App Store builds.
+/// </summary>
+public class PlatformMacAppStoreBehaviour : NorvitiaPlatformMonobehaviour {
+}

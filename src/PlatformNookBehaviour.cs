@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Store hook for Nook builds.
+/// </summary>
+public class PlatformNookBehaviour : NorvitiaPlatformMonobehaviour {
+}
