@@ -580,12 +580,12 @@ public static class Globals
 	/// is the distance from that camera, so a perspective camera gives different x/y for different
 	/// values.
 	/// </summary>
-	public static UnityEngine.Vector3 GetMousePosition(float customZ)
+	public static UnityEngine.Vector3 GetMousePosition(float customZ = 0f)
 	{
 		return SceneMain.Instance.CameraGame.ScreenToWorldPoint(new UnityEngine.Vector3(Input.mousePosition.x, Input.mousePosition.y, customZ));
 	}
 	
-	public static UnityEngine.Vector3 GetVector3CustomZ(UnityEngine.Vector3 org, float customZ)
+	public static UnityEngine.Vector3 GetVector3CustomZ(this UnityEngine.Vector3 org, float customZ)
 	{
 		return new UnityEngine.Vector3(org.x, org.y, customZ);
 	}

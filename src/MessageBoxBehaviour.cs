@@ -52,7 +52,7 @@ public class MessageBoxBehaviour : MonoBehaviour
 	/// Every call is queued. The dialog appears at once only when nothing is being shown; otherwise
 	/// it appears after the current one is answered.
 	/// </summary>
-	public void Show(MSGBOX_TYPE theType, string message, string buttonOKConfirm, string buttonCancel, string textInput, Action<MSGBOX_RESULT> doOnComplete, bool smallText = false)
+	public void Show(MSGBOX_TYPE theType, string message, string buttonOKConfirm, string buttonCancel = "", string textInput = "", Action<MSGBOX_RESULT> doOnComplete = null, bool smallText = false)
 	{
 		IsActive = true;
 		

@@ -24,7 +24,7 @@ public class PackDownloadManager : MonoBehaviour
 	public void DownloadItem(string URL,	PackDataBase pdb, 
 	                         bool isPreview, bool isFeatured, bool isRecommended, 
 	                         bool isDownloadOnly, bool isDontProcess, 
-	                         Action<PackDataBase> onComplete, Action onFailed, Action<float> onDownloadUpdate, Action<Texture2D> onGetTexture
+	                         Action<PackDataBase> onComplete, Action onFailed = null, Action<float> onDownloadUpdate = null, Action<Texture2D> onGetTexture = null
 	                        )
 	{
 		if(string.IsNullOrEmpty(URL)) return;

@@ -1,0 +1,175 @@
+// The typed commands: each line is one thing a person does to the game, then the frames it takes.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+public static class Commands
+{
+	const float ACTION_TIME = 0.1f;
+
+	public static void Settle()
+	{
+		EngineHost.Advance(1f);
+	}
+
+	public static void Run(string line)
+	{
+		if (line.Length == 0 || line.StartsWith("#"))
+		{
+			return;
+		}
+		string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		string rest = line.Substring(w[0].Length).Trim();
+		switch (w[0])
+		{
+		case "wait":
+			EngineHost.Advance(F(w[1]));
+			break;
+		case "click":
+			Click(rest);
+			break;
+		case "press":
+			Mouse(F(w[1]), F(w[2]), true);
+			break;
+		case "move":
+			Mouse(F(w[1]), F(w[2]), true);
+			break;
+		case "release":
+			Mouse(F(w[1]), F(w[2]), false);
+			break;
+		case "drag":
+			Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4]));
+			break;
+		case "tap":
+			Mouse(F(w[1]), F(w[2]), true);
+			Mouse(F(w[1]), F(w[2]), false);
+			EngineHost.Advance(ACTION_TIME);
+			break;
+		case "pinch":
+			Pinch(F(w[1]), F(w[2]), F(w[3]), F(w[4]));
+			break;
+		case "key":
+			Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
+			EngineHost.Advance(ACTION_TIME);
+			break;
+		case "type":
+			TouchScreenKeyboard.SimulateType(rest, true);
+			EngineHost.Advance(ACTION_TIME);
+			break;
+		case "album":
+			NorvitiaEtceteraAndroidEvents.albumChooserSucceededEvent(rest == "cancel" ? "\a" : rest);
+			EngineHost.Advance(ACTION_TIME);
+			break;
+		case "pause":
+			EngineHost.SetPaused(true);
+			EngineHost.Step();
+			break;
+		case "resume":
+			EngineHost.SetPaused(false);
+			EngineHost.Advance(ACTION_TIME);
+			break;
+		case "look":
+			Look();
+			break;
+		case "quit":
+			Application.Quit();
+			break;
+		default:
+			Console.WriteLine("unknown command: " + w[0]);
+			break;
+		}
+	}
+
+	static float F(string s)
+	{
+		return float.Parse(s, CultureInfo.InvariantCulture);
+	}
+
+	static void Click(string name)
+	{
+		tk2dUIItem item = Active<tk2dUIItem>().FirstOrDefault(i => Path(i.transform).EndsWith(name) && (Path(i.transform) == name || Path(i.transform).EndsWith("/" + name)));
+		if (item == null)
+		{
+			Console.WriteLine("no button " + name);
+			return;
+		}
+		item.SimulateClick();
+		EngineHost.Advance(ACTION_TIME);
+	}
+
+	static void Mouse(float x, float y, bool held)
+	{
+		Input.SetMousePosition(new Vector3(x, y, 0));
+		Input.SetMouseButton(0, held);
+		EngineHost.Step();
+	}
+
+	static void Drag(float x1, float y1, float x2, float y2)
+	{
+		const int STEPS = 10;
+		Mouse(x1, y1, true);
+		for (int i = 1; i <= STEPS; i++)
+		{
+			Mouse(Mathf.Lerp(x1, x2, i / (float)STEPS), Mathf.Lerp(y1, y2, i / (float)STEPS), true);
+		}
+		Mouse(x2, y2, false);
+		EngineHost.Advance(ACTION_TIME);
+	}
+
+	static void Pinch(float x, float y, float from, float to)
+	{
+		const int STEPS = 10;
+		float previous = from;
+		for (int i = 0; i <= STEPS + 1; i++)
+		{
+			float d = Mathf.Lerp(from, to, Mathf.Clamp01(i / (float)STEPS));
+			TouchPhase phase = i == 0 ? TouchPhase.Began : (i > STEPS ? TouchPhase.Ended : TouchPhase.Moved);
+			float delta = (d - previous) / 2f;
+			Input.SetTouches(
+				new Touch { fingerId = 0, position = new Vector2(x - d / 2f, y), deltaPosition = new Vector2(-delta, 0), phase = phase },
+				new Touch { fingerId = 1, position = new Vector2(x + d / 2f, y), deltaPosition = new Vector2(delta, 0), phase = phase });
+			previous = d;
+			EngineHost.Step();
+		}
+		Input.SetTouches();
+		EngineHost.Advance(ACTION_TIME);
+	}
+
+	static IEnumerable<T> Active<T>() where T : Component
+	{
+		return EngineHost.AllGameObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).Where(c => c != null);
+	}
+
+	static string Path(Transform t)
+	{
+		return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+	}
+
+	static string Screen(Transform t)
+	{
+		Camera camera = Globals.CameraGame != null ? Globals.CameraGame : Camera.main;
+		Vector3 p = camera == null ? t.position : camera.WorldToScreenPoint(t.position);
+		return "(" + Mathf.RoundToInt(p.x) + ", " + Mathf.RoundToInt(p.y) + ")";
+	}
+
+	static void Look()
+	{
+		foreach (tk2dTextMesh label in Active<tk2dTextMesh>())
+		{
+			if (!string.IsNullOrEmpty(label.text))
+			{
+				Console.WriteLine("label \"" + label.text.Replace("\r", "").Replace("\n", "\\n") + "\" at " + Screen(label.transform));
+			}
+		}
+		foreach (tk2dUIItem item in Active<tk2dUIItem>())
+		{
+			Console.WriteLine("button " + Path(item.transform) + " at " + Screen(item.transform));
+		}
+		foreach (GameObject piece in EngineHost.AllGameObjects.Where(g => g.activeInHierarchy && g.tag == "Piece"))
+		{
+			Console.WriteLine("piece " + piece.name + " at " + Screen(piece.transform));
+		}
+	}
+}

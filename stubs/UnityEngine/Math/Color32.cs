@@ -1,0 +1,29 @@
+// Stand-in for the Unity engine: Color32 (byte RGBA pixel colour).
+using System;
+
+namespace UnityEngine
+{
+	public struct Color32
+	{
+		public byte r, g, b, a;
+
+		public Color32(byte r, byte g, byte b, byte a)
+		{
+			this.r = r;
+			this.g = g;
+			this.b = b;
+			this.a = a;
+		}
+
+		public static Color32 Lerp(Color32 a, Color32 b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			return new Color32((byte)(a.r + (b.r - a.r) * t), (byte)(a.g + (b.g - a.g) * t), (byte)(a.b + (b.b - a.b) * t), (byte)(a.a + (b.a - a.a) * t));
+		}
+
+		public override string ToString()
+		{
+			return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a);
+		}
+	}
+}

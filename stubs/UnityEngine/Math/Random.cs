@@ -1,0 +1,47 @@
+// Stand-in for the Unity engine: Random (seedable, deterministic: a System.Random seeded with 0 until told otherwise).
+namespace UnityEngine
+{
+	public static class Random
+	{
+		private static int currentSeed;
+		private static System.Random generator = new System.Random(0);
+
+		public static int seed
+		{
+			get { return currentSeed; }
+			set { InitState(value); }
+		}
+
+		public static void InitState(int newSeed)
+		{
+			currentSeed = newSeed;
+			generator = new System.Random(newSeed);
+		}
+
+		// In [0, 1], both ends included.
+		public static float value
+		{
+			get { return generator.Next(0x1000001) / 16777216f; }
+		}
+
+		// max is excluded; equal bounds give min; min > max gives a value in (max, min].
+		public static int Range(int min, int max)
+		{
+			if (min < max)
+			{
+				return (int)generator.NextInt64(min, max);
+			}
+			if (min > max)
+			{
+				return (int)(min - generator.NextInt64((long)min - max));
+			}
+			return min;
+		}
+
+		// Both ends included.
+		public static float Range(float min, float max)
+		{
+			return min + (max - min) * value;
+		}
+	}
+}

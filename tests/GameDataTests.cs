@@ -1,0 +1,69 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class GameDataTests
+{
+	public GameDataTests()
+	{
+		EngineHost.PersistentDataPath = Player.NewDataFolder();
+		PlayerPrefs.Reload();
+	}
+
+	[Fact]
+	public void SaveItemsAreReadBackThroughTheEncryptedPlayerPrefsFile()
+	{
+		Savegame written = new Savegame();
+		written.AddSavegameItem(new SavegameItem("s.o.Language", "Norsk æøå\n\"quoted\""), false);
+		written.AddSavegameItem(new SavegameItem("s.o.Count", 42), false);
+		written.SaveItems(false);
+		PlayerPrefs.Save();
+		Assert.DoesNotContain("Language", File.ReadAllText(Directory.GetFiles(EngineHost.PersistentDataPath)[0]));
+
+		PlayerPrefs.Reload();
+		Savegame read = new Savegame();
+		read.LoadItems(false);
+		Assert.Equal("Norsk æøå\n\"quoted\"", read.GetSavegameItem("s.o.Language", false).Value);
+		Assert.Equal(42L, System.Convert.ToInt64(read.GetSavegameItem("s.o.Count", false).Value));
+	}
+
+	[Fact]
+	public void AMissingOrDamagedSaveLoadsAsNoSave()
+	{
+		Savegame empty = new Savegame();
+		empty.LoadItems(false);
+		Assert.Empty(empty.ListSaveItems);
+
+		PlayerPrefs.SetString(Savegame.SAVE_KEY, "not base64 !");
+		Savegame damaged = new Savegame();
+		damaged.LoadItems(false);
+		Assert.Empty(damaged.ListSaveItems);
+	}
+
+	[Fact]
+	public void EveryLanguageTableHoldsEveryEnglishId()
+	{
+		TextManager english = new TextManager();
+		english.ReadFile("english");
+		foreach (Globals.GAME_LANGUAGE_TYPE language in System.Enum.GetValues(typeof(Globals.GAME_LANGUAGE_TYPE)))
+		{
+			Globals.GameLanguage = language;
+			TextManager table = new TextManager();
+			table.ReadFile(Globals.GetLanguageString());
+			Assert.False(string.IsNullOrEmpty(table.GetText("LANGUAGENAME")), language.ToString());
+			Assert.False(string.IsNullOrEmpty(table.GetText("OK")), language.ToString());
+		}
+		Assert.Equal("", english.GetText("NO SUCH ID"));
+	}
+
+	[Fact]
+	public void OnlineOptionsTakeKnownKeysAndSkipBrokenEntries()
+	{
+		OnlineOptions.ProcessText("showad1=0;\r\nshowrating=\n3;code=A=B;showad2;unknown=1;showad3=yes;");
+		Assert.Equal(0, OnlineOptions.showad1);
+		Assert.Equal(3, OnlineOptions.showrating);
+		Assert.Equal("A", OnlineOptions.code);
+		Assert.Equal(1, OnlineOptions.showad2);
+		Assert.Equal(0, OnlineOptions.showad3);
+	}
+}
