@@ -142,32 +142,65 @@ public static class Commands
 		return EngineHost.AllGameObjects.Where(g => g.activeInHierarchy).Select(g => g.GetComponent<T>()).Where(c => c != null);
 	}
 
+	// On screen: active, not on a hidden panel, and inside the screen.
+	static IEnumerable<T> Shown<T>() where T : Component
+	{
+		return Active<T>().Where(c => OnScreen(c.transform));
+	}
+
+	static bool OnScreen(Transform t)
+	{
+		for (Transform p = t; p != null; p = p.parent)
+		{
+			NorvitiaPanel panel = p.GetComponent<NorvitiaPanel>();
+			if (panel != null && panel.PanelState == NorvitiaPanel.PANEL_STATE.HIDING)
+			{
+				return false;
+			}
+		}
+		Vector3 s = ScreenPoint(t);
+		return s.x >= 0 && s.y >= 0 && s.x <= UnityEngine.Screen.width && s.y <= UnityEngine.Screen.height;
+	}
+
 	static string Path(Transform t)
 	{
 		return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 	}
 
-	static string Screen(Transform t)
+	static Vector3 ScreenPoint(Transform t)
 	{
 		Camera camera = Globals.CameraGame != null ? Globals.CameraGame : Camera.main;
-		Vector3 p = camera == null ? t.position : camera.WorldToScreenPoint(t.position);
+		return camera == null ? t.position : camera.WorldToScreenPoint(t.position);
+	}
+
+	static string Screen(Transform t)
+	{
+		Vector3 p = ScreenPoint(t);
 		return "(" + Mathf.RoundToInt(p.x) + ", " + Mathf.RoundToInt(p.y) + ")";
 	}
 
 	static void Look()
 	{
-		foreach (tk2dTextMesh label in Active<tk2dTextMesh>())
+		SceneMain main = SceneMain.Instance;
+		if (main != null)
+		{
+			foreach (NorvitiaPanel panel in new[] { main.CurrentMainPanel, main.CurrentBarPanel, main.CurrentExtraBarPanel }.Where(p => p != null))
+			{
+				Console.WriteLine("panel " + panel.GetType().Name);
+			}
+		}
+		foreach (tk2dTextMesh label in Shown<tk2dTextMesh>())
 		{
 			if (!string.IsNullOrEmpty(label.text))
 			{
 				Console.WriteLine("label \"" + label.text.Replace("\r", "").Replace("\n", "\\n") + "\" at " + Screen(label.transform));
 			}
 		}
-		foreach (tk2dUIItem item in Active<tk2dUIItem>())
+		foreach (tk2dUIItem item in Shown<tk2dUIItem>())
 		{
 			Console.WriteLine("button " + Path(item.transform) + " at " + Screen(item.transform));
 		}
-		foreach (GameObject piece in EngineHost.AllGameObjects.Where(g => g.activeInHierarchy && g.tag == "Piece"))
+		foreach (GameObject piece in EngineHost.AllGameObjects.Where(g => g.activeInHierarchy && g.tag == "Piece" && OnScreen(g.transform)))
 		{
 			Console.WriteLine("piece " + piece.name + " at " + Screen(piece.transform));
 		}

@@ -61,11 +61,11 @@ public static class Program
 				Console.WriteLine("error: " + e);
 			}
 		}
+		Console.WriteLine(EngineHost.QuitRequested ? "the game quit" : "end of input");
 		if (!EngineHost.QuitRequested)
 		{
 			Application.Quit();
 		}
-		Console.WriteLine("quit");
 		return 0;
 	}
 }

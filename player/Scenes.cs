@@ -76,6 +76,23 @@ public static class Scenes
 			Fill(scene[i]);
 		}
 		Hand.Set(scene);
+		for (int i = 0; i < scene.Count; i++)
+		{
+			Fill(scene[i]);
+		}
+		foreach (Component component in scene.Where(c => c.GetType().Assembly == Game).ToList())
+		{
+			AddButtons(component);
+		}
+		foreach (tk2dUIScrollableArea area in scene.OfType<tk2dUIScrollableArea>())
+		{
+			area.contentContainer = area.contentContainer ?? Child(area.transform, "contentContainer");
+			area.scrollBar = area.scrollBar ?? Child(area.transform, "scrollBar").AddComponent<tk2dUIScrollbar>();
+		}
+		foreach (tk2dBaseSprite sprite in scene.OfType<tk2dBaseSprite>().Where(s => s.Collection == null))
+		{
+			sprite.SetSprite(Placeholders.Main(), 0);
+		}
 		foreach (GameObject go in rootObjects)
 		{
 			go.SetActive(true);
@@ -92,7 +109,7 @@ public static class Scenes
 		foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
 		{
 			object value = field.GetValue(component);
-			if (value is UnityEngine.Object existing && existing != null)
+			if (value != null && !(value is UnityEngine.Object existing && existing == null))
 			{
 				continue;
 			}
@@ -102,15 +119,20 @@ public static class Scenes
 				field.SetValue(component, made);
 			}
 		}
+	}
+
+	static void AddButtons(Component component)
+	{
+		Type type = component.GetType();
 		{
 			foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 			{
-				if (method.Name.StartsWith("Button") && method.GetParameters().Length == 0 && component.transform.Find(method.Name) == null)
+				// The button is the behaviour's own Go<Button> object where it has one.
+				GameObject button = type.GetField("Go" + method.Name)?.GetValue(component) as GameObject;
+				if (method.Name.StartsWith("Button") && method.GetParameters().Length == 0 && (button == null || button.GetComponent<tk2dUIItem>() == null)
+					&& !scene.OfType<tk2dUIItem>().Any(i => i.sendMessageTarget == component.gameObject && i.SendMessageOnClickMethodName == method.Name))
 				{
-					GameObject button = Child(component.transform, method.Name);
-					tk2dUIItem item = button.AddComponent<tk2dUIItem>();
-					item.sendMessageTarget = component.gameObject;
-					item.SendMessageOnClickMethodName = method.Name;
+					Button(button ?? Child(component.transform, method.Name), component, method.Name);
 				}
 			}
 		}
@@ -132,6 +154,18 @@ public static class Scenes
 			}
 			return type == typeof(GameObject) ? (object)template : template.transform;
 		}
+		if (type.IsArray && type.GetArrayRank() == 1)
+		{
+			return Array.CreateInstance(type.GetElementType(), 0);
+		}
+		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+		{
+			return Activator.CreateInstance(type);
+		}
+		if (type == typeof(Material))
+		{
+			return new Material(Shader.Find("tk2d/BlendVertexColor")) { name = name };
+		}
 		if (type == typeof(GameObject))
 		{
 			return Child(owner.transform, name);
@@ -140,12 +174,17 @@ public static class Scenes
 		{
 			return Child(owner.transform, name).transform;
 		}
+		if (type == typeof(tk2dBaseSprite))
+		{
+			type = typeof(tk2dSprite);
+		}
 		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(NorvitiaPanel)
 			|| typeof(tk2dSpriteCollectionData).IsAssignableFrom(type))
 		{
 			return null;
 		}
-		bool shared = type.Assembly == Game || typeof(Camera).IsAssignableFrom(type) || type == typeof(tk2dCamera) || type == typeof(DragRecognizer);
+		// A scene behaviour that SceneMain holds is the scene's only one; others are made per field.
+		bool shared = typeof(SceneMain).GetFields().Any(f => f.FieldType == type) || typeof(Camera).IsAssignableFrom(type) || type == typeof(tk2dCamera) || type == typeof(DragRecognizer);
 		if (shared)
 		{
 			Component found = scene.FirstOrDefault(c => type.IsInstanceOfType(c));
@@ -153,6 +192,13 @@ public static class Scenes
 			{
 				return found;
 			}
+		}
+		if (type == typeof(Camera))
+		{
+			tk2dCamera camera = Child(owner.transform, name).AddComponent<tk2dCamera>();
+			scene.Add(camera);
+			scene.Add(camera.GetComponent<Camera>());
+			return camera.GetComponent<Camera>();
 		}
 		Transform parent = owner.transform;
 		if (PanelObjects.TryGetValue(type, out string panelField))
@@ -182,6 +228,21 @@ public static class Scenes
 		}
 		string name = fieldName.Substring("Prefab".Length);
 		return Game.GetType(name) ?? Game.GetType(name + "Behaviour");
+	}
+
+	public static void Button(GameObject go, Component target, string method)
+	{
+		tk2dUIItem item = go.AddComponent<tk2dUIItem>();
+		item.sendMessageTarget = target.gameObject;
+		item.SendMessageOnClickMethodName = method;
+		scene.Add(item);
+	}
+
+	public static T Add<T>(Transform parent, string name) where T : Component
+	{
+		T made = Child(parent, name).AddComponent<T>();
+		scene.Add(made);
+		return made;
 	}
 
 	public static GameObject Child(Transform parent, string name)
