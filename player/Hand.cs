@@ -29,6 +29,14 @@ public static class Hand
 		main.TransformPanelMessageBox.gameObject.SetActive(false);
 		main.TransformPanelPopupMessage.gameObject.SetActive(false);
 		main.TransformPanelPopupProgress.gameObject.SetActive(false);
+		// A piece carries its sprite and collider on its root, tagged for the piece raycasts.
+		Puzzle puzzle = main.ThePuzzle;
+		PuzzlePiece piece = puzzle.PrefabPiece.GetComponent<PuzzlePiece>();
+		piece.SpritePiece = piece.gameObject.AddComponent<tk2dSprite>();
+		piece.TheCollider = piece.gameObject.AddComponent<BoxCollider>();
+		piece.gameObject.tag = "Piece";
+		puzzle.PrefabPieceShadow.gameObject.AddComponent<tk2dSprite>();
+
 		StartupBehaviour startup = main.TheStartupBehaviour;
 		startup.LabelTutorialMessage.gameObject.AddComponent<TextBehavior>().TextID = "TUTORIAL TOUCH";
 		startup.LabelTutorialMessage.gameObject.SetActive(false);

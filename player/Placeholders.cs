@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public static class Placeholders
@@ -18,6 +19,9 @@ public static class Placeholders
 
 	static tk2dSpriteCollectionData main;
 
+	const int ATLAS = 1024;
+	static readonly string[] PieceSets = { "Standard", "Spike", "Rectangle" };
+
 	public static void Install()
 	{
 		Resources.MissingAssetProvider = Make;
@@ -29,7 +33,54 @@ public static class Placeholders
 		{
 			return TextAsset(new Texture2D(64, 64).EncodeToPNG());
 		}
-		return null;
+		Match set = Regex.Match(path, @"^sets/(\w+)/(\d+)x\2/ScSet\1\2x\2-(Pieces|PiecesShadow|Parts) Data/ScSet\1\2x\2-\3$");
+		Match atlas = Regex.Match(path, @"^setsatlases/ScSet(\w+?)(\d+)x\2-Parts-1x\.png$");
+		Match found = set.Success ? set : atlas;
+		if (!found.Success || !PieceSets.Contains(found.Groups[1].Value) || !PacksBehaviour.PUZZLE_SIZE.Contains(int.Parse(found.Groups[2].Value)))
+		{
+			return null;
+		}
+		int size = int.Parse(found.Groups[2].Value);
+		int cell = 600 / size;
+		if (atlas.Success)
+		{
+			return TextAsset(PartsAtlas(cell).EncodeToPNG());
+		}
+		if (set.Groups[3].Value == "Parts")
+		{
+			// Rectangular pieces: every part is the whole cell; the masks let the picture through
+			// and the overlays are clear.
+			string[] names = new[] { "overlay", "mask", "shadow" }.SelectMany(k => new[] { "frame" }
+				.Concat(new[] { "left", "top", "right", "bottom" }.SelectMany(side => new[] { side + "-wall", side + "-hole", side + "-arm" }))
+				.Select(part => k + "-" + part)).ToArray();
+			return Collection(path, PartsAtlas(cell), names, names.Select(n => new Rect(n.StartsWith("mask") ? 0 : cell + 1, 1, cell - 1, cell - 1)).ToArray());
+		}
+		return Collection(path, new Texture2D(ATLAS, ATLAS), Enumerable.Range(0, size * size).Select(i => i.ToString()).ToArray(),
+			Enumerable.Range(0, size * size).Select(i => new Rect(i % size * cell, 1 + i / size * cell, cell - 1, cell - 1)).ToArray());
+	}
+
+	static Texture2D PartsAtlas(int cell)
+	{
+		Texture2D texture = new Texture2D(ATLAS, ATLAS);
+		Color32[] pixels = new Color32[ATLAS * ATLAS];
+		Color32 open = new Color32(255, 0, 255, 255);
+		for (int y = ATLAS - cell; y < ATLAS; y++)
+		{
+			for (int x = 0; x < cell; x++)
+			{
+				pixels[x + y * ATLAS] = open;
+			}
+		}
+		texture.SetPixels32(pixels);
+		return texture;
+	}
+
+	// Sprites anchored at their top left, as the piece sets place them.
+	static tk2dSpriteCollectionData Collection(string name, Texture2D texture, string[] names, Rect[] regions)
+	{
+		tk2dSpriteCollectionData data = tk2dSpriteCollectionData.CreateFromTexture(texture, null, names, regions, names.Select(n => Vector2.zero).ToArray());
+		data.name = name;
+		return data;
 	}
 
 	static TextAsset TextAsset(byte[] bytes)
