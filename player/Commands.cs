@@ -73,6 +73,11 @@ public static class Commands
 		case "look":
 			Look();
 			break;
+		case "debug":
+			Puzzle pz = SceneMain.Instance.ThePuzzle;
+			Console.WriteLine("TUT " + SceneMain.Instance.TheTutorial.IsActive + " label=" + SceneMain.Instance.TheTutorial.LabelTutorialMessage.text + " act=" + SceneMain.Instance.TheTutorial.LabelTutorialMessage.gameObject.activeInHierarchy + " path=" + Path(SceneMain.Instance.TheTutorial.LabelTutorialMessage.transform));
+			Console.WriteLine("DEBUG " + pz.PuzzleState + " scat=" + pz.scatteringPieces + " zoom=" + pz.IsZooming + " main=" + SceneMain.Instance.CurrentMainPanel + " active=" + pz.gameObject.activeInHierarchy + " drag=" + pz.ListDraggingPieces.Count + " mouse=" + Input.mousePosition + " held=" + Input.GetMouseButton(0));
+			break;
 		case "quit":
 			Application.Quit();
 			break;
@@ -175,7 +180,13 @@ public static class Commands
 
 	static string Screen(Transform t)
 	{
-		Vector3 p = ScreenPoint(t);
+		return Screen(t.position);
+	}
+
+	static string Screen(Vector3 world)
+	{
+		Camera camera = Globals.CameraGame != null ? Globals.CameraGame : Camera.main;
+		Vector3 p = camera == null ? world : camera.WorldToScreenPoint(world);
 		return "(" + Mathf.RoundToInt(p.x) + ", " + Mathf.RoundToInt(p.y) + ")";
 	}
 
@@ -191,7 +202,7 @@ public static class Commands
 		}
 		foreach (tk2dTextMesh label in Shown<tk2dTextMesh>())
 		{
-			if (!string.IsNullOrEmpty(label.text))
+			if (!string.IsNullOrEmpty(label.text) && label.color.a > 0f)
 			{
 				Console.WriteLine("label \"" + label.text.Replace("\r", "").Replace("\n", "\\n") + "\" at " + Screen(label.transform));
 			}
@@ -200,9 +211,17 @@ public static class Commands
 		{
 			Console.WriteLine("button " + Path(item.transform) + " at " + Screen(item.transform));
 		}
-		foreach (GameObject piece in EngineHost.AllGameObjects.Where(g => g.activeInHierarchy && g.tag == "Piece" && OnScreen(g.transform)))
+		Puzzle puzzle = main == null ? null : main.ThePuzzle;
+		if (puzzle != null && puzzle.gameObject.activeInHierarchy && puzzle.ArrayPieces != null)
 		{
-			Console.WriteLine("piece " + piece.name + " at " + Screen(piece.transform));
+			// The board is the puzzle's 600 x 600 unit area.
+			Console.WriteLine("board from " + Screen(puzzle.transform.TransformPoint(new Vector3(-300, 300, 0))) + " to " + Screen(puzzle.transform.TransformPoint(new Vector3(300, -300, 0))));
 		}
+		List<PuzzlePiece> pieces = Active<PuzzlePiece>().Where(p => p.tag == "Piece" && OnScreen(p.transform)).ToList();
+		foreach (PuzzlePiece piece in pieces)
+		{
+			Console.WriteLine("piece " + piece.name + " at " + Screen(piece.transform.TransformPoint(piece.TheCollider.center)) + (piece.IsLocked ? " locked" : ""));
+		}
+		Console.WriteLine("pieces: " + pieces.Count + ", locked: " + pieces.Count(p => p.IsLocked));
 	}
 }

@@ -37,6 +37,11 @@ public static class Hand
 		piece.gameObject.tag = "Piece";
 		puzzle.PrefabPieceShadow.gameObject.AddComponent<tk2dSprite>();
 
+		Tutorial tutorial = main.TheTutorial;
+		tutorial.LabelTutorialMessage.transform.parent = tutorial.GoTutorialMessage.transform;
+		tutorial.LabelTutorialMessageShadow.transform.parent = tutorial.GoTutorialMessage.transform;
+		tutorial.GoTutorialMessage.SetActive(false);
+
 		StartupBehaviour startup = main.TheStartupBehaviour;
 		startup.LabelTutorialMessage.gameObject.AddComponent<TextBehavior>().TextID = "TUTORIAL TOUCH";
 		startup.LabelTutorialMessage.gameObject.SetActive(false);

@@ -128,8 +128,14 @@ public static class Scenes
 			foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 			{
 				// The button is the behaviour's own Go<Button> object where it has one.
-				GameObject button = type.GetField("Go" + method.Name)?.GetValue(component) as GameObject;
-				if (method.Name.StartsWith("Button") && method.GetParameters().Length == 0 && (button == null || button.GetComponent<tk2dUIItem>() == null)
+				if (!method.Name.StartsWith("Button") || method.GetParameters().Length != 0)
+				{
+					continue;
+				}
+				string bare = "Go" + method.Name.Substring("Button".Length);
+				GameObject button = type.GetFields().Where(f => f.FieldType == typeof(GameObject)
+					&& (f.Name.StartsWith("Go" + method.Name) || f.Name == bare)).Select(f => f.GetValue(component) as GameObject).FirstOrDefault();
+				if ((button == null || button.GetComponent<tk2dUIItem>() == null)
 					&& !scene.OfType<tk2dUIItem>().Any(i => i.sendMessageTarget == component.gameObject && i.SendMessageOnClickMethodName == method.Name))
 				{
 					Button(button ?? Child(component.transform, method.Name), component, method.Name);
@@ -184,7 +190,7 @@ public static class Scenes
 			return null;
 		}
 		// A scene behaviour that SceneMain holds is the scene's only one; others are made per field.
-		bool shared = typeof(SceneMain).GetFields().Any(f => f.FieldType == type) || typeof(Camera).IsAssignableFrom(type) || type == typeof(tk2dCamera) || type == typeof(DragRecognizer);
+		bool shared = (type.Assembly == Game && typeof(SceneMain).GetFields().Any(f => f.FieldType == type)) || typeof(Camera).IsAssignableFrom(type) || type == typeof(tk2dCamera) || type == typeof(DragRecognizer);
 		if (shared)
 		{
 			Component found = scene.FirstOrDefault(c => type.IsInstanceOfType(c));
@@ -196,11 +202,13 @@ public static class Scenes
 		if (type == typeof(Camera))
 		{
 			tk2dCamera camera = Child(owner.transform, name).AddComponent<tk2dCamera>();
+			camera.transform.localPosition = new Vector3(0, 0, -10);
 			scene.Add(camera);
 			scene.Add(camera.GetComponent<Camera>());
 			return camera.GetComponent<Camera>();
 		}
-		Transform parent = owner.transform;
+		// The scene's own behaviours hang from the scene root, whoever names them first.
+		Transform parent = shared && type.Assembly == Game ? sceneMainObject.transform : owner.transform;
 		if (PanelObjects.TryGetValue(type, out string panelField))
 		{
 			SceneMain main = sceneMainObject.GetComponent<SceneMain>();

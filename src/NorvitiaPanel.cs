@@ -84,6 +84,7 @@ public class NorvitiaPanel : MonoBehaviour
 			previous.Hide(time);
 		}
 		
+		GetPanelTransform().gameObject.SetActive(true);
 		// Starting from rest the panel comes in from its hide position; a panel caught sliding out
 		// turns back from where it is.
 		if (tweenSlide == null)

@@ -77,8 +77,10 @@ namespace UnityEngine
 			Transform t = box.transform;
 			Vector3 lo = t.InverseTransformPoint(origin);
 			Vector3 ld = t.InverseTransformPoint(origin + dir) - lo;
-			Vector3 lmin = box.center - box.size * 0.5f;
-			Vector3 lmax = box.center + box.size * 0.5f;
+			// A negative size counts as its absolute value, as in Unity.
+			Vector3 half = new Vector3(Mathf.Abs(box.size.x), Mathf.Abs(box.size.y), Mathf.Abs(box.size.z)) * 0.5f;
+			Vector3 lmin = box.center - half;
+			Vector3 lmax = box.center + half;
 			float[] o = { lo.x, lo.y, lo.z };
 			float[] d = { ld.x, ld.y, ld.z };
 			float[] min = { lmin.x, lmin.y, lmin.z };
