@@ -73,11 +73,6 @@ public static class Commands
 		case "look":
 			Look();
 			break;
-		case "debug":
-			Puzzle pz = SceneMain.Instance.ThePuzzle;
-			Console.WriteLine("TUT " + SceneMain.Instance.TheTutorial.IsActive + " label=" + SceneMain.Instance.TheTutorial.LabelTutorialMessage.text + " act=" + SceneMain.Instance.TheTutorial.LabelTutorialMessage.gameObject.activeInHierarchy + " path=" + Path(SceneMain.Instance.TheTutorial.LabelTutorialMessage.transform));
-			Console.WriteLine("DEBUG " + pz.PuzzleState + " scat=" + pz.scatteringPieces + " zoom=" + pz.IsZooming + " main=" + SceneMain.Instance.CurrentMainPanel + " active=" + pz.gameObject.activeInHierarchy + " drag=" + pz.ListDraggingPieces.Count + " mouse=" + Input.mousePosition + " held=" + Input.GetMouseButton(0));
-			break;
 		case "quit":
 			Application.Quit();
 			break;

@@ -56,6 +56,12 @@ public static class Hand
 		main.TheSoundCore.AudioSources = Enumerable.Range(1, 3).Select(i => Scenes.Add<AudioSource>(main.TheSoundCore.transform, "AudioSource" + i)).ToArray();
 		PacksBehaviour packs = main.ThePacksBehaviour;
 		packs.SpriteStars = Enumerable.Range(1, 3).Select(i => Scenes.Add<tk2dSprite>(packs.transform, "SpriteStar" + i)).ToArray();
+		// Packs and pictures (issue 7):
+
+		// Options, goals, credits, help, share (issue 8):
+
+		// Shop, feed, rate prompt, ads (issue 9):
+
 		OptionsBehaviour options = main.TheOptionsBehaviour;
 		options.ListBackgroundItems = new List<BackgroundItem>();
 		for (int i = 1; i <= 3; i++)
