@@ -8,18 +8,14 @@ using System.Threading.Tasks;
 // (the player's --hosts option sends cdn.example here).
 public sealed class FileServer : IDisposable
 {
-	readonly HttpListener listener = new HttpListener();
+	readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
 	public readonly string Folder = Player.NewDataFolder();
 	public readonly int Port;
 
 	public FileServer()
 	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
 		listener.Start();
+		Port = ((IPEndPoint)listener.LocalEndpoint).Port;
 		Task.Run(Serve);
 	}
 
@@ -32,37 +28,58 @@ public sealed class FileServer : IDisposable
 		File.WriteAllBytes(file, bytes);
 	}
 
+	// The picture server's folder as OnlineOptions.assetbundleurl names it.
+	public const string ASSETS = "app/assets/jigsawpuzzleepic/";
+
+	// A puzzle picture of one colour and its preview, as the picture server holds them.
+	public void PutPuzzle(string pack, string id, int size = 600)
+	{
+		Put(ASSETS + "puzzles/" + pack + "/" + id + ".jpg", Picture(size, new UnityEngine.Color32(200, 120, 40, 255)));
+		Put(ASSETS + "puzzles/" + pack + "/" + id + "-preview.jpg", Picture(120, new UnityEngine.Color32(200, 120, 40, 255)));
+	}
+
+	public static byte[] Picture(int size, UnityEngine.Color32 colour)
+	{
+		UnityEngine.Texture2D texture = new UnityEngine.Texture2D(size, size);
+		UnityEngine.Color32[] pixels = new UnityEngine.Color32[size * size];
+		System.Array.Fill(pixels, colour);
+		texture.SetPixels32(pixels);
+		return texture.EncodeToJPG();
+	}
+
+	// One request a connection: the path of a GET or POST, answered with the file or 404.
 	async Task Serve()
 	{
-		while (listener.IsListening)
+		while (true)
 		{
-			HttpListenerContext context;
+			TcpClient client;
 			try
 			{
-				context = await listener.GetContextAsync();
+				client = await listener.AcceptTcpClientAsync();
 			}
 			catch (Exception)
 			{
 				return;
 			}
-			string file = Path.Combine(Folder, Uri.UnescapeDataString(context.Request.Url.AbsolutePath.TrimStart('/')));
-			if (File.Exists(file))
+			using (client)
+			using (NetworkStream stream = client.GetStream())
 			{
-				byte[] bytes = File.ReadAllBytes(file);
-				context.Response.ContentLength64 = bytes.Length;
-				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				StreamReader reader = new StreamReader(stream);
+				string[] request = (await reader.ReadLineAsync() ?? "").Split(' ');
+				while (!string.IsNullOrEmpty(await reader.ReadLineAsync()))
+				{
+				}
+				string file = request.Length < 2 ? "" : Path.Combine(Folder, Uri.UnescapeDataString(request[1].Split('?')[0].TrimStart('/')));
+				byte[] body = File.Exists(file) ? File.ReadAllBytes(file) : new byte[0];
+				string head = (File.Exists(file) ? "HTTP/1.1 200 OK" : "HTTP/1.1 404 Not Found") + "\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n";
+				await stream.WriteAsync(System.Text.Encoding.ASCII.GetBytes(head));
+				await stream.WriteAsync(body);
 			}
-			else
-			{
-				context.Response.StatusCode = 404;
-			}
-			context.Response.Close();
 		}
 	}
 
 	public void Dispose()
 	{
 		listener.Stop();
-		listener.Close();
 	}
 }

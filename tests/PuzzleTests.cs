@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class PuzzleTests
@@ -18,5 +21,85 @@ public class PuzzleTests
 		Assert.Contains("panel FinishedMenuBehaviour", finished);
 		Assert.Contains("TransformPanelBarFinishedMenu/ButtonNext", finished);
 		Assert.DoesNotContain("Drag the pieces into place", finished);
+	}
+}
+
+public class PackPuzzleTests
+{
+	static Dictionary<string, (int x, int y, bool locked)> Pieces(List<string> seen)
+	{
+		return seen.Select(l => Regex.Match(l, @"^piece (\S+) at \((-?\d+), (-?\d+)\)( locked)?$")).Where(m => m.Success)
+			.ToDictionary(m => m.Groups[1].Value, m => (int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value), m.Groups[4].Success));
+	}
+
+	// A 5 x 5 puzzle of the Samples pack, from the picture server, on a second launch.
+	static Player StartSamplePuzzle(FileServer server)
+	{
+		server.PutPuzzle("sample", "sample-001");
+		string data = Player.NewDataFolder();
+		Player.Run(data, "wait 1");
+		Player player = new Player(data, server.HostsOption);
+		foreach (string command in new[] { "click GoButtonPlay", "wait 2", "click Item-001/UiItem", "wait 2", "click Item-000/UiItem", "wait 2", "click ButtonPlay", "wait 5" })
+		{
+			player.Send(command);
+		}
+		return player;
+	}
+
+	[Fact]
+	public void ThePuzzleMenusScatterMovesTheFreePieces()
+	{
+		using FileServer server = new FileServer();
+		using Player player = StartSamplePuzzle(server);
+		Dictionary<string, (int x, int y, bool locked)> before = Pieces(player.Send("look"));
+		Assert.Equal(25, before.Count);
+		player.Send("click GoButtonPuzzleMenu");
+		player.Send("wait 1");
+		player.Send("click ButtonMovePieces");
+		player.Send("wait 3");
+		Dictionary<string, (int x, int y, bool locked)> after = Pieces(player.Send("look"));
+		Assert.True(after.Count(p => p.Value != before[p.Key]) > 20);
+	}
+
+	// Drags the piece from where it is by the given offset; a piece lying over it is first put aside.
+	static Dictionary<string, (int x, int y, bool locked)> Move(Player player, string piece, int dx, int dy)
+	{
+		Dictionary<string, (int x, int y, bool locked)> before = Pieces(player.Send("look"));
+		for (int tries = 0; tries < 8; tries++)
+		{
+			(int x, int y, bool locked) from = before[piece];
+			player.Send("drag " + from.x + " " + from.y + " " + (from.x + dx) + " " + (from.y + dy));
+			Dictionary<string, (int x, int y, bool locked)> after = Pieces(player.Send("look"));
+			if (after[piece] != before[piece])
+			{
+				return after;
+			}
+			string moved = after.Keys.First(k => after[k] != before[k]);
+			player.Send("drag " + after[moved].x + " " + after[moved].y + " " + (300 + 70 * tries) + " 150");
+			before = Pieces(player.Send("look"));
+		}
+		throw new Xunit.Sdk.XunitException(piece + " could not be taken");
+	}
+
+	[Fact]
+	public void NeighboursSnapIntoAGroupThatLocksAtItsPlaceWhileAFarPieceStaysFree()
+	{
+		using FileServer server = new FileServer();
+		using Player player = StartSamplePuzzle(server);
+		Dictionary<string, (int x, int y, bool locked)> start = Pieces(player.Send("look"));
+		Dictionary<string, (int x, int y, bool locked)> now = Move(player, "01x01", 480 - start["01x01"].x, 420 - start["01x01"].y);
+		(int x, int y, bool locked) left = now["01x01"];
+		// A piece dropped far from its neighbours stays free.
+		Assert.False(now["01x01"].locked);
+		// Dropped a little off its neighbour's side (a cell of the 5 x 5 puzzle is 120 pixels), it snaps to it.
+		now = Move(player, "02x01", left.x + 125 - now["02x01"].x, left.y - 4 - now["02x01"].y);
+		Assert.Equal((now["01x01"].x + 120, now["01x01"].y, false), now["02x01"]);
+
+		// Dragging one drags the group; at its place on the board (from (212, 684)) the group locks.
+		player.Send("drag " + now["01x01"].x + " " + now["01x01"].y + " 395 500");
+		now = Pieces(player.Send("look"));
+		Assert.Equal((392, 504, true), now["01x01"]);
+		Assert.Equal((512, 504, true), now["02x01"]);
+		Assert.Equal(23, now.Values.Count(v => !v.locked));
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: WWW (file:// read at once; http(s):// fetched in the background with HttpClient, hosts in EngineHost.HostMap sent to their mapped ip:port over http).
+// Stand-in for the Unity engine: WWW (file:// read at once; http(s):// fetched in the background with HttpClient and waited for when polled, hosts in EngineHost.HostMap sent to their mapped ip:port over http; a post is logged).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +16,7 @@ namespace UnityEngine
 		private readonly string requestUrl;
 		private readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		private volatile bool done;
+		private Task download;
 		private volatile float received;
 		private byte[] data = new byte[0];
 		private string failure;
@@ -37,7 +38,11 @@ namespace UnityEngine
 			}
 			else if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
 			{
-				Task.Run(() => Download(postData, headers));
+				if (postData != null)
+				{
+					Debug.Log("WWW post: " + url + " (" + postData.Length + " bytes)");
+				}
+				download = Task.Run(() => Download(postData, headers));
 			}
 			else
 			{
@@ -56,14 +61,19 @@ namespace UnityEngine
 			get { return requestUrl; }
 		}
 
+		// A download is waited for when first polled, so it takes the same simulated time on any machine.
 		public bool isDone
 		{
-			get { return done; }
+			get
+			{
+				download?.Wait(TimeSpan.FromSeconds(30));
+				return done;
+			}
 		}
 
 		public override bool keepWaiting
 		{
-			get { return !done; }
+			get { return !isDone; }
 		}
 
 		public float progress
