@@ -58,6 +58,12 @@ public static class Commands
 			TouchScreenKeyboard.SimulateType(rest, true);
 			EngineHost.Advance(ACTION_TIME);
 			break;
+		case "slide":
+			Slide(w[1], F(w[2]));
+			break;
+		case "network":
+			EngineHost.Reachability = rest == "none" ? NetworkReachability.NotReachable : rest == "mobile" ? NetworkReachability.ReachableViaCarrierDataNetwork : NetworkReachability.ReachableViaLocalAreaNetwork;
+			break;
 		case "album":
 			NorvitiaEtceteraAndroidEvents.albumChooserSucceededEvent(rest == "cancel" ? "\a" : rest);
 			EngineHost.Advance(ACTION_TIME);
@@ -96,6 +102,24 @@ public static class Commands
 			return;
 		}
 		item.SimulateClick();
+		EngineHost.Advance(ACTION_TIME);
+	}
+
+	// Moves a slider (a scrollbar) to VALUE (0 to 1) and lets go of its knob.
+	static void Slide(string name, float value)
+	{
+		tk2dUIScrollbar bar = Active<tk2dUIScrollbar>().FirstOrDefault(b => Path(b.transform) == name || Path(b.transform).EndsWith("/" + name));
+		if (bar == null)
+		{
+			Console.WriteLine("no slider " + name);
+			return;
+		}
+		bar.Value = value;
+		EngineHost.Step();
+		if (bar.thumbBtn != null)
+		{
+			bar.thumbBtn.SimulateClick();
+		}
 		EngineHost.Advance(ACTION_TIME);
 	}
 
@@ -205,6 +229,10 @@ public static class Commands
 		foreach (tk2dUIItem item in Shown<tk2dUIItem>())
 		{
 			Console.WriteLine("button " + Path(item.transform) + " at " + Screen(item.transform));
+		}
+		foreach (tk2dUIScrollbar bar in Shown<tk2dUIScrollbar>())
+		{
+			Console.WriteLine("slider " + Path(bar.transform) + " at " + Screen(bar.transform) + " value " + bar.Value.ToString("0.00", CultureInfo.InvariantCulture));
 		}
 		Puzzle puzzle = main == null ? null : main.ThePuzzle;
 		if (puzzle != null && puzzle.gameObject.activeInHierarchy && puzzle.ArrayPieces != null)

@@ -57,10 +57,162 @@ public static class Hand
 		PacksBehaviour packs = main.ThePacksBehaviour;
 		packs.SpriteStars = Enumerable.Range(1, 3).Select(i => Scenes.Add<tk2dSprite>(packs.transform, "SpriteStar" + i)).ToArray();
 		// Packs and pictures (issue 7):
+		// The pack list slides inside its scroll area under GoPacksList, moved by the list's scrollbar.
+		packs.ScrollableArea.transform.parent = packs.GoPacksList.transform;
+		packs.Scrollbar.transform.parent = packs.GoPacksList.transform;
+		packs.TransformListParent.parent = packs.ScrollableArea.transform;
+		packs.ScrollableArea.contentContainer = packs.TransformListParent.gameObject;
+		packs.ScrollableArea.scrollBar = packs.Scrollbar;
+		packs.ScrollHelper.scrollArea = packs.ScrollableArea;
+		// A puzzle's options (size slider, stars, rotation, preview, Play) sit under GoGameOptions.
+		foreach (Component option in new Component[] { packs.LabelSize, packs.ScrollBarSize, packs.Label2ndStar, packs.Label3rdStar, packs.LabelDescription,
+			packs.ItemCheckboxRotate, packs.ToggleRotate, packs.TransformWaiting, packs.GoSpritePreview.transform, packs.GoPreviewShadow.transform }.Concat(packs.SpriteStars))
+		{
+			option.transform.parent = packs.GoGameOptions.transform;
+		}
+		GameObject play = Scenes.Child(packs.GoGameOptions.transform, "ButtonPlay");
+		Scenes.Button(play, packs, "ButtonPlay");
+		packs.LabelButtonPlay.transform.parent = play.transform;
+		packs.ToggleRotate.uiItem = packs.ItemCheckboxRotate;
+		packs.ToggleRotate.sendMessageTarget = packs.gameObject;
+		packs.ToggleRotate.SendMessageOnToggleMethodName = "OnToggleRotation";
+		packs.ScrollBarSize.sendMessageTarget = packs.gameObject;
+		packs.ScrollBarSize.SendMessageOnScrollMethodName = "OnScrollSize";
+		packs.ScrollBarSize.thumbBtn = Scenes.Add<tk2dUIItem>(packs.ScrollBarSize.transform, "Thumb");
+		packs.ScrollBarSize.thumbBtn.sendMessageTarget = packs.gameObject;
+		packs.ScrollBarSize.thumbBtn.SendMessageOnReleaseMethodName = "OnScrollSizeRelease";
+		// The back button of the back bar that a pack list and the puzzle options show (hidden at start).
+		Scenes.Button(Scenes.Child(main.TransformPanelBarBackMenu, "ButtonPanelBarBack"), main, "ButtonPanelBarBack");
+		main.TransformPanelBarBackMenu.gameObject.SetActive(false);
+		PackItem tile = packs.PrefabPackItem.GetComponent<PackItem>();
+		tile.TextProgressShadow.transform.parent = tile.TextProgress.transform;
+		// The yes/no box's Yes (continue, delete) confirms as the OK button does.
+		Scenes.Button(main.TheMessageBoxBehaviour.GoButtonConfirm, main.TheMessageBoxBehaviour, "ButtonConfirm");
+		// A pack tile is touched on its picture: its item carries a collider of the tile's size.
+		foreach (Transform prefab in new[] { packs.PrefabPackItem, packs.PrefabPackGroup, packs.PrefabPackFeaturedGroup, packs.PrefabPackProgress })
+		{
+			prefab.GetComponent<PackBase>().UiItem.gameObject.AddComponent<BoxCollider>().size = new Vector3(PacksBehaviour.PACK_ITEM_WIDTH * 2 - 10, PacksBehaviour.PACK_ITEM_WIDTH * 2 - 10, 1);
+		}
 
 		// Options, goals, credits, help, share (issue 8):
+		OptionsBehaviour optionsPanel = main.TheOptionsBehaviour;
+		// The options list: its rows slide in the scroll area; a row's checkbox and button go with the row.
+		optionsPanel.TransformContents.parent = optionsPanel.ScrollableArea.transform;
+		optionsPanel.ScrollableArea.contentContainer = optionsPanel.TransformContents.gameObject;
+		optionsPanel.ScrollableArea.scrollBar = optionsPanel.Scrollbar;
+		optionsPanel.ScrollHelper.scrollArea.gameObject.SetActive(false);
+		optionsPanel.ScrollHelper.scrollArea = optionsPanel.ScrollableArea;
+		foreach (GameObject row in new[] { optionsPanel.GoItemDownloadHD, optionsPanel.GoItemFullscreen, optionsPanel.GoItemRestorePurchases, optionsPanel.GoItemPromoCode, optionsPanel.GoItemGameCenter })
+		{
+			row.transform.parent = optionsPanel.TransformContents;
+		}
+		optionsPanel.ItemCheckboxFullscreen.transform.parent = optionsPanel.GoItemFullscreen.transform;
+		optionsPanel.ItemCheckboxGameCenter.transform.parent = optionsPanel.GoItemGameCenter.transform;
+		// Each checkbox flips its toggle, which sends its message to the options.
+		foreach ((tk2dUIItem item, tk2dUIToggleControl toggle, string textId, string message) checkbox in new[] {
+			(optionsPanel.ItemCheckboxTime, optionsPanel.ToggleTime, "OPTION SHOW TIME", "ClickedCheckbox"),
+			(optionsPanel.ItemCheckboxPuzzlePreview, optionsPanel.TogglePuzzlePreview, "OPTION PUZZLE PREVIEW", "ClickedCheckbox"),
+			(optionsPanel.ItemCheckboxPieceShadow, optionsPanel.TogglePieceShadow, "OPTION PIECE SHADOW", "OnTogglePieceShadow"),
+			(optionsPanel.ItemCheckboxNotifications, optionsPanel.ToggleNotifications, "OPTION NOTIFICATIONS", "ClickedCheckbox"),
+			(optionsPanel.ItemCheckboxOrganizedScatter, optionsPanel.ToggleOrganizedScatter, "OPTION ORGANIZED SCATTER", "ClickedCheckbox"),
+			(optionsPanel.ItemCheckboxFullscreen, optionsPanel.ToggleFullscreen, "OPTION FULLSCREEN", "CheckedFullscreen"),
+			(optionsPanel.ItemCheckboxGameCenter, optionsPanel.ToggleGameCenter, null, "ClickedCheckbox") })
+		{
+			checkbox.toggle.transform.parent = checkbox.item.transform;
+			checkbox.toggle.uiItem = checkbox.item;
+			checkbox.toggle.sendMessageTarget = optionsPanel.gameObject;
+			checkbox.toggle.SendMessageOnToggleMethodName = checkbox.message;
+			if (checkbox.textId != null)
+			{
+				Label(checkbox.item.gameObject, checkbox.textId);
+			}
+		}
+		Label(optionsPanel.ScollBarMusic.gameObject, "OPTION MUSIC");
+		Label(optionsPanel.ScollBarSound.gameObject, "OPTION SOUND");
+		Label(optionsPanel.ScrollableAreaPieceSet.gameObject, "OPTION PIECE SET");
+		Label(optionsPanel.ScrollableAreaBackground.gameObject, "OPTION BACKGROUND");
+		// The option buttons with their labels; restore purchases and the promo code sit on their rows.
+		foreach ((Transform parent, string method, string textId) button in new[] {
+			(optionsPanel.transform, "ButtonCredits", "OPTION CREDITS"),
+			(optionsPanel.transform, "ButtonHelp", "OPTION HELP"),
+			(optionsPanel.transform, "ButtonMoreGames", "OPTION MORE GAMES"),
+			(optionsPanel.transform, "ButtonResetPuzzles", "OPTION RESET PUZZLES"),
+			(optionsPanel.transform, "ButtonDownloadPuzzles", "OPTION DOWNLOAD PUZZLES"),
+			(optionsPanel.GoItemRestorePurchases.transform, "ButtonRestorePurchases", "OPTION RESTORE PURCHASES"),
+			(optionsPanel.GoItemPromoCode.transform, "ButtonPromoCode", "OPTION PROMO CODE") })
+		{
+			GameObject optionButton = Scenes.Child(button.parent, button.method);
+			Scenes.Button(optionButton, optionsPanel, button.method);
+			Label(optionButton, button.textId);
+		}
+		// Three piece sets to choose from (the rule's CurrentPieceSetItem is the first); each item
+		// selects itself through its own UI item.
+		for (int set = 0; set < 3; set++)
+		{
+			PieceSetItem pieceSetItem = set == 0 ? optionsPanel.CurrentPieceSetItem : Scenes.Add<PieceSetItem>(optionsPanel.ScrollableAreaPieceSet.transform, "");
+			pieceSetItem.name = "PieceSetItem" + (set + 1);
+			pieceSetItem.transform.parent = optionsPanel.ScrollableAreaPieceSet.transform;
+			pieceSetItem.PieceSet = set;
+		}
+		// The scene holds no backgrounds under these names: they are set at run time.
+		optionsPanel.CurrentBackgroundItem.gameObject.SetActive(false);
+		optionsPanel.AskBackgroundItem.gameObject.SetActive(false);
+		optionsPanel.DownloadingBackgroundItem.gameObject.SetActive(false);
+
+		// The goal rows slide in the goals' scroll area, moved by its scrollbar.
+		GoalList goalList = main.TheGoalList;
+		goalList.TransformListParent.parent = goalList.ScrollableArea.transform;
+		goalList.ScrollableArea.contentContainer = goalList.TransformListParent.gameObject;
+		goalList.ScrollableArea.scrollBar = goalList.Scrollbar;
+		goalList.ScrollHelper.scrollArea.gameObject.SetActive(false);
+		goalList.ScrollHelper.scrollArea = goalList.ScrollableArea;
+
+		// The credits: the address is the scene's own text (the names come with the text tables).
+		CreditsBehaviour creditsPanel = main.TheCreditsBehaviour;
+		creditsPanel.ScrollableArea.scrollBar = creditsPanel.Scrollbar;
+		creditsPanel.ScrollHelper.scrollArea.gameObject.SetActive(false);
+		creditsPanel.ScrollHelper.scrollArea = creditsPanel.ScrollableArea;
+		creditsPanel.LabelCreditsUrl.text = "www.studio.example";
+
+		// The help shows the gestures by name.
+		foreach (string gesture in new[] { "TAP", "DRAG", "PINCH", "SWIPE" })
+		{
+			Label(Scenes.Child(main.TransformPanelMainHelp, "Help" + gesture), gesture);
+		}
+
+		// The share list's buttons with their labels.
+		foreach ((string method, string textId) button in new[] { ("ButtonWebsite", "SHARE WEBSITE"), ("ButtonMoreGames", "OPTION MORE GAMES"), ("ButtonFacebook", "SHARE FACEBOOK"), ("ButtonNewsletter", "SHARE NEWSLETTER") })
+		{
+			GameObject shareButton = Scenes.Child(main.TransformPanelMainShare, button.method);
+			Scenes.Button(shareButton, main.TheShareListBehaviour, button.method);
+			Label(shareButton, button.textId);
+		}
 
 		// Shop, feed, rate prompt, ads (issue 9):
+		// The message box's OK button confirms; each button's label sits on it; the rate buttons and text sit in GoRate.
+		MessageBoxBehaviour box = main.TheMessageBoxBehaviour;
+		Scenes.Button(box.GoButtonOK, box, "ButtonConfirm");
+		box.LabelButtonOK.transform.parent = box.GoButtonOK.transform;
+		box.LabelButtonConfirm.transform.parent = box.GoButtonConfirm.transform;
+		box.LabelButtonCancel.transform.parent = box.GoButtonCancel.transform;
+		box.LabelMessageRate.transform.parent = box.GoRate.transform;
+		foreach (string rate in new[] { "ButtonRateYes", "ButtonRateNo", "ButtonRateMaybe" })
+		{
+			Scenes.Button(Scenes.Child(box.GoRate.transform, rate), box, rate);
+		}
+		// The purchase's waiting label and spinner show only while its panel does.
+		BuyBehaviour buy = main.TheBuyBehaviour;
+		buy.LabelWaiting.transform.parent = buy.PanelWaiting.transform;
+		buy.SpriteWaiting.transform.parent = buy.PanelWaiting.transform;
+		buy.TransformSpriteWaiting.parent = buy.PanelWaiting.transform;
+		buy.PanelWaiting.SetActive(false);
+		// The sound effects the game plays, blank clips of a second or two.
+		SoundCore sounds = main.TheSoundCore;
+		sounds.SoundGotStar = Placeholders.Clip("SoundGotStar", 1);
+		sounds.SoundStar = Placeholders.Clip("SoundStar", 1);
+		sounds.SoundPlacedPiece = Placeholders.Clip("SoundPlacedPiece", 1);
+		sounds.SoundPlacedPiece2 = Placeholders.Clip("SoundPlacedPiece2", 1);
+		sounds.SoundFinishedPuzzle = Placeholders.Clip("SoundFinishedPuzzle", 2);
 
 		OptionsBehaviour options = main.TheOptionsBehaviour;
 		options.ListBackgroundItems = new List<BackgroundItem>();

@@ -108,6 +108,11 @@ public static class Scenes
 		}
 		foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
 		{
+			// Fields hidden from the inspector are set by the code, never in a scene.
+			if (field.IsDefined(typeof(HideInInspector), true))
+			{
+				continue;
+			}
 			object value = field.GetValue(component);
 			if (value != null && !(value is UnityEngine.Object existing && existing == null))
 			{

@@ -203,7 +203,8 @@ public class NorvitiaNetwork : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Sets the online ad switches; 0 stops every ad check until the feed sets them again.
+	/// Sets the online ad switches and keeps them in the save (an empty text only re-saves); 0 stops
+	/// every ad check until the feed sets them again.
 	/// </summary>
 	public void SetAdCheckUsage(int usage)
 	{
@@ -211,5 +212,6 @@ public class NorvitiaNetwork : MonoBehaviour
 		OnlineOptions.showad2 = usage;
 		OnlineOptions.showad3 = usage;
 		OnlineOptions.showad4 = usage;
+		OnlineOptions.ProcessText(string.Empty);
 	}
 }

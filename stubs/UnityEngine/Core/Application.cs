@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Application (level loading, paths and platform from EngineHost, OpenURL/Quit, log callback).
+// Stand-in for the Unity engine: Application (level loading, paths, platform and network reachability from EngineHost, OpenURL/Quit, log callback).
 using System.IO;
 
 namespace UnityEngine
@@ -58,7 +58,7 @@ namespace UnityEngine
 
 		public static NetworkReachability internetReachability
 		{
-			get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
+			get { return EngineHost.Reachability; }
 		}
 
 		public static SystemLanguage systemLanguage

@@ -17,6 +17,8 @@ namespace UnityEngine
 		public static Dictionary<string, string> HostMap = new Dictionary<string, string>();
 		public static float FrameTime = 1f / 60f;
 		public static bool QuitRequested;
+		// What Application.internetReachability reports (the device's network).
+		public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
 		internal class InvokeEntry
 		{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: AudioSource (no sound; a started clip plays, in simulated time, for its length unless it loops).
+// Stand-in for the Unity engine: AudioSource (no sound; a started clip plays, in simulated time, for its length unless it loops; each start is logged).
 namespace UnityEngine
 {
 	public class AudioSource : Behaviour
@@ -29,6 +29,7 @@ namespace UnityEngine
 		// Counts as playing from now; the clip's time starts after the delay.
 		public void PlayDelayed(float delay)
 		{
+			Debug.Log("AudioSource.Play: " + (clip == null ? "null" : clip.name) + " on " + name + (loop ? ", loop" : ""));
 			started = true;
 			startTime = Time.time + delay;
 		}
