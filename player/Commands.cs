@@ -218,6 +218,10 @@ public static class Commands
 			{
 				Console.WriteLine("panel " + panel.GetType().Name);
 			}
+			if (main.SpriteOverlayBlackBackground.gameObject.activeInHierarchy && main.SpriteOverlayBlackBackground.color.a > 0f)
+			{
+				Console.WriteLine("black overlay");
+			}
 		}
 		foreach (tk2dTextMesh label in Shown<tk2dTextMesh>())
 		{

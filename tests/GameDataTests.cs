@@ -59,6 +59,7 @@ public class GameDataTests
 	[Fact]
 	public void OnlineOptionsTakeKnownKeysAndSkipBrokenEntries()
 	{
+		OnlineOptions.showad2 = 1;
 		OnlineOptions.ProcessText("showad1=0;\r\nshowrating=\n3;code=A=B;showad2;unknown=1;showad3=yes;");
 		Assert.Equal(0, OnlineOptions.showad1);
 		Assert.Equal(3, OnlineOptions.showrating);

@@ -32,6 +32,11 @@ public sealed class Player : IDisposable
 	public Player(string data, string options = "")
 	{
 		string dll = Path.Combine(AppContext.BaseDirectory, "player.dll");
+		// Without a server of its own, the game's servers are a closed port on this machine (offline).
+		if (!options.Contains("--hosts"))
+		{
+			options += " --hosts cdn.example=127.0.0.1:9";
+		}
 		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + dll + "\" --data \"" + data + "\" " + options)
 		{
 			RedirectStandardInput = true,
