@@ -230,6 +230,10 @@ public static class Commands
 				Console.WriteLine("label \"" + label.text.Replace("\r", "").Replace("\n", "\\n") + "\" at " + Screen(label.transform));
 			}
 		}
+		foreach (tk2dBaseSprite sprite in Shown<tk2dBaseSprite>().Where(s => s.Collection == Placeholders.Main() && s.CurrentSprite.name != "blank" && s.color.a > 0f))
+		{
+			Console.WriteLine("sprite " + Path(sprite.transform) + " shows " + sprite.CurrentSprite.name + " at " + Screen(sprite.transform));
+		}
 		foreach (tk2dUIItem item in Shown<tk2dUIItem>())
 		{
 			Console.WriteLine("button " + Path(item.transform) + " at " + Screen(item.transform));

@@ -42,6 +42,13 @@ public static class Hand
 		tutorial.LabelTutorialMessageShadow.transform.parent = tutorial.GoTutorialMessage.transform;
 		tutorial.GoTutorialMessage.SetActive(false);
 
+		// The finished puzzle's stars, and a pack tile's mark for a picture that failed to download.
+		foreach (tk2dBaseSprite star in new[] { main.TheFinishedMenuBehaviour.StarCompleted1, main.TheFinishedMenuBehaviour.StarCompleted2, main.TheFinishedMenuBehaviour.StarCompleted3 })
+		{
+			star.SetSprite(Placeholders.Main(), Placeholders.Main().GetSpriteIdByName("star"));
+		}
+		main.ThePacksBehaviour.PrefabPackItem.GetComponent<PackItem>().SpriteFailed.AddComponent<tk2dSprite>().SetSprite(Placeholders.Main(), Placeholders.Main().GetSpriteIdByName("cross"));
+
 		StartupBehaviour startup = main.TheStartupBehaviour;
 		startup.LabelTutorialMessage.gameObject.AddComponent<TextBehavior>().TextID = "TUTORIAL TOUCH";
 		startup.LabelTutorialMessage.gameObject.SetActive(false);

@@ -10,7 +10,7 @@ using UnityEngine;
 public static class Placeholders
 {
 	// The sprite names that the code asks the scene's main collection for.
-	static readonly string[] MainSprites = new[] { "star-list-on", "star-list-off", "cross", "check", "progress" }
+	static readonly string[] MainSprites = new[] { "blank", "star", "star-list-on", "star-list-off", "cross", "check", "progress" }
 		.Concat(new[] { "default" }.Concat(Enum.GetValues(typeof(Globals.GAME_LANGUAGE_TYPE)).Cast<Globals.GAME_LANGUAGE_TYPE>()
 			.Select(l => { Globals.GAME_LANGUAGE_TYPE kept = Globals.GameLanguage; Globals.GameLanguage = l; string s = Globals.GetLanguageString(); Globals.GameLanguage = kept; return s; }))
 			.Select(l => "flag-" + l))

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Renderer (holds its materials and enabled flag; nothing is drawn).
+// Stand-in for the Unity engine: Renderer (holds its materials, a copy of its own on asking for material, and its enabled flag; nothing is drawn).
 namespace UnityEngine
 {
 	public class Renderer : Component
@@ -12,11 +12,25 @@ namespace UnityEngine
 			set { sharedMaterials = new Material[] { value }; }
 		}
 
-		// No per-renderer copy is made: material is the shared one.
+		private bool ownsMaterial;
+
+		// The renderer's own copy of its material, made the first time it is asked for.
 		public Material material
 		{
-			get { return sharedMaterial; }
-			set { sharedMaterial = value; }
+			get
+			{
+				if (!ownsMaterial && sharedMaterial != null)
+				{
+					sharedMaterial = new Material(sharedMaterial);
+					ownsMaterial = true;
+				}
+				return sharedMaterial;
+			}
+			set
+			{
+				sharedMaterial = value;
+				ownsMaterial = false;
+			}
 		}
 	}
 }
