@@ -8,20 +8,12 @@ using Xunit;
 // Options, goals, credits, help, share, message boxes, keys and pause, as a person uses them.
 public class OptionsTests
 {
-	// A data folder past its first launch: the second launch shows the title with Play.
-	static string LaunchedBefore()
-	{
-		string data = Player.NewDataFolder();
-		Player.Run(data, "wait 1");
-		return data;
-	}
-
 	const string OPTIONS = "click GoButtonPlay; wait 2; click ButtonOptions; wait 1";
 
 	[Fact]
 	public void VolumesAndTogglesChangedInTheOptionsAreKeptForTheNextLaunch()
 	{
-		string data = LaunchedBefore();
+		string data = Player.LaunchedBefore();
 		string changed = Player.Run(data, OPTIONS + "; slide ScollBarMusic 0.9; slide ScollBarSound 0.02; click ItemCheckboxNotifications; click PieceSetItem3/uiItem; click ButtonClose; wait 1");
 		Assert.Contains("EtceteraAndroid.cancelAllNotifications", changed.Substring(changed.LastIndexOf("scheduleNotification")));
 
@@ -36,7 +28,7 @@ public class OptionsTests
 	[Fact]
 	public void TheLanguageButtonAsksOnceThenCyclesTheFifteenTablesAndEveryLabelFollows()
 	{
-		using Player player = new Player(LaunchedBefore());
+		using Player player = new Player(Player.LaunchedBefore());
 		foreach (string command in OPTIONS.Split("; "))
 		{
 			player.Send(command);
@@ -71,7 +63,7 @@ public class OptionsTests
 	{
 		using FileServer server = new FileServer();
 		server.Put(FileServer.ASSETS + "backgrounds/scbackground-02.jpg", FileServer.Picture(256, new Color32(40, 80, 160, 255)));
-		string data = LaunchedBefore();
+		string data = Player.LaunchedBefore();
 		string output = Player.Run(data, OPTIONS + "; network none; click BackgroundItem2/uiItem; look; click GoButtonOK; network wifi; click BackgroundItem2/uiItem; wait 3; look; click GoButtonMenu; click ButtonOptions; wait 1; click BackgroundItem3/uiItem; look", server.HostsOption);
 		string[] looks = output.Split("pieces: ");
 		Assert.Contains("label \"An internet connection is needed to download this background.\"", looks[0]);
@@ -85,7 +77,7 @@ public class OptionsTests
 	{
 		using FileServer server = new FileServer();
 		server.Put("app/feed/options.txt", System.Text.Encoding.UTF8.GetBytes("code=SPRING;\r\n"));
-		string data = LaunchedBefore();
+		string data = Player.LaunchedBefore();
 		string output = Player.Run(data, OPTIONS + "; click ButtonPromoCode; type autumn; look; click GoButtonOK; click ButtonRestorePurchases; wait 1; look; click GoButtonOK; click ButtonResetPuzzles; look; click GoButtonConfirm; wait 4; click ButtonDownloadPuzzles; look", server.HostsOption);
 		string[] looks = output.Split("pieces: ");
 		Assert.Contains("label \"Invalid code.\"", looks[0]);
@@ -95,13 +87,13 @@ public class OptionsTests
 		Assert.DoesNotContain("GoButtonConfirm", looks[3]);
 
 		// Without a code from the feed the promo code row is hidden.
-		Assert.DoesNotContain("ButtonPromoCode", Player.Run(LaunchedBefore(), OPTIONS + "; look"));
+		Assert.DoesNotContain("ButtonPromoCode", Player.Run(Player.LaunchedBefore(), OPTIONS + "; look"));
 	}
 
 	[Fact]
 	public void CreditsTakeFiveTouchesToAskForACodeAndRefuseAWrongOneAndTheShareListOpensPages()
 	{
-		string data = LaunchedBefore();
+		string data = Player.LaunchedBefore();
 		string output = Player.Run(data, OPTIONS + "; click ButtonCredits; wait 1; click ButtonCode; click ButtonCode; click ButtonCode; click ButtonCode; look; click ButtonCode; look; click GoButtonOK; type wrong; look; key escape; key escape; wait 1; look"
 			+ "; click ButtonHelp; wait 1; look; key escape; wait 1; click TransformPanelMainOptions/ButtonMoreGames; wait 1; click ButtonWebsite; click ButtonFacebook; click ButtonNewsletter; click TransformPanelMainShare/ButtonMoreGames; network none; click TransformPanelMainShare/ButtonMoreGames; look");
 		string[] looks = output.Split("pieces: ");
@@ -155,7 +147,7 @@ public class OptionsTests
 
 		using FileServer server = new FileServer();
 		server.PutPuzzle("sample", "sample-001");
-		string output = Player.Run(LaunchedBefore(), OPTIONS + "; click ButtonRestorePurchases; click ButtonRestorePurchases; wait 1; click GoButtonOK; look; click GoButtonOK; look"
+		string output = Player.Run(Player.LaunchedBefore(), OPTIONS + "; click ButtonRestorePurchases; click ButtonRestorePurchases; wait 1; click GoButtonOK; look; click GoButtonOK; look"
 			+ "; click ButtonClose; click GoButtonPlay; wait 2; click Item-001/UiItem; wait 2; click Item-000/UiItem; wait 2; click ButtonPlay; wait 5; key menu; wait 1; look", server.HostsOption);
 		string[] looks = output.Split("pieces: ");
 		Assert.Contains("label \"No purchases were found to restore.\"", looks[0]);
@@ -166,7 +158,7 @@ public class OptionsTests
 	[Fact]
 	public void PausingWritesTheSave()
 	{
-		string data = LaunchedBefore();
+		string data = Player.LaunchedBefore();
 		using (Player player = new Player(data))
 		{
 			foreach (string command in (OPTIONS + "; slide ScollBarMusic 0.75; pause").Split("; "))

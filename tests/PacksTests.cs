@@ -23,19 +23,6 @@ public class PacksTests
 		return texture.EncodeToJPG();
 	}
 
-	// A finished tutorial: the data folder of a normal player.
-	static string NormalPlayer()
-	{
-		string data = Player.NewDataFolder();
-		using Player player = new Player(data);
-		player.Send("click ButtonTutorialMessage");
-		player.Send("wait 5");
-		player.SolvePuzzle();
-		player.Send("wait 3");
-		player.Close();
-		return data;
-	}
-
 	// The picture server with the Samples pack: sample-002 has no main picture, sample-003 a wrong-sized one.
 	static FileServer SampleServer()
 	{
@@ -55,23 +42,10 @@ public class PacksTests
 		return string.Join("\n", lines);
 	}
 
-	// Pictures come over the network in real time while the game's time is simulated: looks again
-	// (a second of game time apart) until the expected line is there.
-	static string LookUntil(Player player, string expected)
-	{
-		string seen = string.Empty;
-		for (int i = 0; i < 30 && !seen.Contains(expected); i++)
-		{
-			player.Send("wait 1");
-			seen = Text(player.Send("look"));
-		}
-		return seen;
-	}
-
 	[Fact]
 	public void APackPuzzleIsChosenAndPlayedWithPicturesFromTheServerAndACachedPictureServesTheNextLaunch()
 	{
-		string data = NormalPlayer();
+		string data = Player.Tutored();
 		using FileServer server = SampleServer();
 		using (Player player = new Player(data, server.HostsOption))
 		{
@@ -81,14 +55,14 @@ public class PacksTests
 			Assert.Contains("label \"Daily Puzzle\" at (236, 342)", root);
 			Assert.Contains("label \"Samples\" at (512, 342)", root);
 			player.Send("tap 512 342");
-			Assert.Contains("label \"Samples\"", LookUntil(player, "label \"Samples\""));
+			Assert.Contains("label \"Samples\"", player.LookUntil("label \"Samples\""));
 
 			// sample-002: missing on the server; sample-003: 500 x 500.
 			player.Send("tap 512 342");
-			Assert.Contains("label \"The puzzle could not be downloaded.\"", LookUntil(player, "label \"The puzzle could not be downloaded.\""));
+			Assert.Contains("label \"The puzzle could not be downloaded.\"", player.LookUntil("label \"The puzzle could not be downloaded.\""));
 			player.Send("click ButtonPanelBarBack");
 			player.Send("tap 788 342");
-			Assert.Contains("label \"The puzzle could not be downloaded.\"", LookUntil(player, "label \"The puzzle could not be downloaded.\""));
+			Assert.Contains("label \"The puzzle could not be downloaded.\"", player.LookUntil("label \"The puzzle could not be downloaded.\""));
 			player.Send("click ButtonPanelBarBack");
 
 			player.Send("tap 236 342");
@@ -100,9 +74,9 @@ public class PacksTests
 			player.Send("slide ScrollBarSize 0.15");
 			Assert.Contains("label \"Pieces: 9\"", Text(player.Send("look")));
 			player.Send("click GoGameOptions/ButtonPlay");
-			Assert.Contains("pieces: 9, locked: 0", LookUntil(player, "pieces: 9, locked: 0"));
+			Assert.Contains("pieces: 9, locked: 0", player.LookUntil("pieces: 9, locked: 0"));
 			player.SolvePuzzle();
-			Assert.Contains("panel FinishedMenuBehaviour", LookUntil(player, "panel FinishedMenuBehaviour"));
+			Assert.Contains("panel FinishedMenuBehaviour", player.LookUntil("panel FinishedMenuBehaviour"));
 			player.Close();
 		}
 		Assert.True(File.Exists(Path.Combine(data, "puzzles/sample/sample-001.bin")));
@@ -119,13 +93,13 @@ public class PacksTests
 		later.Send("tap 236 342");
 		later.Send("wait 2");
 		later.Send("click GoGameOptions/ButtonPlay");
-		Assert.Contains("pieces: 25, locked: 0", LookUntil(later, "pieces: 25, locked: 0"));
+		Assert.Contains("pieces: 25, locked: 0", later.LookUntil("pieces: 25, locked: 0"));
 	}
 
 	[Fact]
 	public void TodaysDailyPuzzlePlays()
 	{
-		string data = NormalPlayer();
+		string data = Player.Tutored();
 		int day = ((int)(DateTime.Now - new DateTime(2014, 12, 27)).TotalDays + 1) % PacksBehaviour.NUM_DAILY;
 		string daily = "puzzles/daily/daily-" + (day == 0 ? 499 : day).ToString("000");
 		using FileServer server = new FileServer();
@@ -139,7 +113,7 @@ public class PacksTests
 		player.Send("slide ScrollBarSize 0.25");
 		Assert.Contains("label \"Pieces: 16\"", Text(player.Send("look")));
 		player.Send("click GoGameOptions/ButtonPlay");
-		Assert.Contains("pieces: 16, locked: 0", LookUntil(player, "pieces: 16, locked: 0"));
+		Assert.Contains("pieces: 16, locked: 0", player.LookUntil("pieces: 16, locked: 0"));
 		player.Close();
 		Assert.True(File.Exists(Path.Combine(data, daily + ".bin")));
 	}
@@ -147,7 +121,7 @@ public class PacksTests
 	[Fact]
 	public void AGameLeftHalfDoneResumesIsListedInProgressAndIsDeletedInEditMode()
 	{
-		string data = NormalPlayer();
+		string data = Player.Tutored();
 		using FileServer server = SampleServer();
 		using (Player player = new Player(data, server.HostsOption))
 		{
@@ -159,7 +133,7 @@ public class PacksTests
 			player.Send("wait 2");
 			player.Send("slide ScrollBarSize 0.15");
 			player.Send("click GoGameOptions/ButtonPlay");
-			LookUntil(player, "pieces: 9, locked: 0");
+			player.LookUntil("pieces: 9, locked: 0");
 			player.Send("wait 3");
 			DragOnePieceHome(player);
 			Assert.Contains("pieces: 9, locked: 1", Text(player.Send("look")));
@@ -168,13 +142,13 @@ public class PacksTests
 		}
 
 		using Player again = new Player(data, server.HostsOption);
-		Assert.Contains("pieces: 9, locked: 1", LookUntil(again, "pieces: 9, locked: 1"));
+		Assert.Contains("pieces: 9, locked: 1", again.LookUntil("pieces: 9, locked: 1"));
 		again.Send("click GoButtonMenu");
 		again.Send("wait 1");
 		again.Send("click SceneMain/ButtonPuzzles");
-		Assert.Contains("label \"In Progress\" at (236, 342)", LookUntil(again, "label \"In Progress\" at (236, 342)"));
+		Assert.Contains("label \"In Progress\" at (236, 342)", again.LookUntil("label \"In Progress\" at (236, 342)"));
 		again.Send("tap 236 342");
-		Assert.Contains("label \"11%\"", LookUntil(again, "label \"11%\""));
+		Assert.Contains("label \"11%\"", again.LookUntil("label \"11%\""));
 
 		// Started again from its pack, it asks: continue or start new.
 		again.Send("click ButtonPanelBarBack");
@@ -185,7 +159,7 @@ public class PacksTests
 		again.Send("click GoGameOptions/ButtonPlay");
 		Assert.Contains("label \"This puzzle is in progress. Continue it or start a new game?\"", Text(again.Send("look")));
 		again.Send("click GoButtonConfirm");
-		Assert.Contains("pieces: 9, locked: 1", LookUntil(again, "pieces: 9, locked: 1"));
+		Assert.Contains("pieces: 9, locked: 1", again.LookUntil("pieces: 9, locked: 1"));
 
 		// Back in the list it was continued from: edit mode deletes it.
 		again.Send("click GoButtonMenu");
@@ -220,7 +194,7 @@ public class PacksTests
 	[Fact]
 	public void ACustomPhotoIsCroppedFromTheAlbumAndWithoutPremiumPlayLeadsToThePremiumPack()
 	{
-		string data = NormalPlayer();
+		string data = Player.Tutored();
 		string photo = Path.Combine(data, "album.jpg");
 		File.WriteAllBytes(photo, Picture(800, 500));
 		using Player player = new Player(data);

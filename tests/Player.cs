@@ -21,6 +21,37 @@ public sealed class Player : IDisposable
 		return dir;
 	}
 
+	// A data folder past its first launch: the second launch shows the title with Play.
+	public static string LaunchedBefore()
+	{
+		string data = NewDataFolder();
+		Run(data, "wait 1");
+		return data;
+	}
+
+	// A finished tutorial (the data folder of a normal player), made once and copied for each test.
+	static readonly Lazy<string> tutored = new Lazy<string>(() =>
+	{
+		string data = NewDataFolder();
+		using Player player = new Player(data);
+		player.Send("click ButtonTutorialMessage");
+		player.Send("wait 5");
+		player.SolvePuzzle();
+		player.Send("wait 3");
+		player.Close();
+		return data;
+	});
+
+	public static string Tutored()
+	{
+		string data = NewDataFolder();
+		foreach (string file in Directory.GetFiles(tutored.Value))
+		{
+			File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+		}
+		return data;
+	}
+
 	// Runs a whole script ("; " separates commands) and returns everything the player printed.
 	public static string Run(string data, string commands, string options = "")
 	{
@@ -64,6 +95,18 @@ public sealed class Player : IDisposable
 			{
 				break;
 			}
+		}
+		return seen;
+	}
+
+	// Looks, letting half a second pass between looks, until the line is there (at most 15 seconds).
+	public string LookUntil(string expected)
+	{
+		string seen = "";
+		for (int i = 0; i < 30 && !seen.Contains(expected); i++)
+		{
+			Send("wait 0.5");
+			seen = string.Join("\n", Send("look"));
 		}
 		return seen;
 	}

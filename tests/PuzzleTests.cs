@@ -36,9 +36,7 @@ public class PackPuzzleTests
 	static Player StartSamplePuzzle(FileServer server)
 	{
 		server.PutPuzzle("sample", "sample-001");
-		string data = Player.NewDataFolder();
-		Player.Run(data, "wait 1");
-		Player player = new Player(data, server.HostsOption);
+		Player player = new Player(Player.LaunchedBefore(), server.HostsOption);
 		foreach (string command in new[] { "click GoButtonPlay", "wait 2", "click Item-001/UiItem", "wait 2", "click Item-000/UiItem", "wait 2", "click ButtonPlay", "wait 5" })
 		{
 			player.Send(command);

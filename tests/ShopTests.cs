@@ -12,44 +12,9 @@ public class ShopTests
 	const string Feed = "app/feed/";
 	const string Assets = "app/assets/jigsawpuzzleepic/";
 
-	// A finished tutorial (the data folder of a normal player), made once and copied for each test.
-	static readonly Lazy<string> Tutored = new Lazy<string>(() =>
-	{
-		string data = Player.NewDataFolder();
-		using Player player = new Player(data);
-		player.Send("click ButtonTutorialMessage");
-		player.Send("wait 5");
-		player.SolvePuzzle();
-		player.Send("wait 3");
-		player.Close();
-		return data;
-	});
-
-	static string NormalPlayer()
-	{
-		string data = Player.NewDataFolder();
-		foreach (string file in Directory.GetFiles(Tutored.Value))
-		{
-			File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
-		}
-		return data;
-	}
-
 	static void PutText(FileServer server, string path, string text)
 	{
 		server.Put(path, System.Text.Encoding.UTF8.GetBytes(text));
-	}
-
-	// Downloads run in real time while the game's time is simulated: looks again until the line is there.
-	static string LookUntil(Player player, string expected)
-	{
-		string seen = "";
-		for (int i = 0; i < 30 && !seen.Contains(expected); i++)
-		{
-			player.Send("wait 0.5");
-			seen = string.Join("\n", player.Send("look"));
-		}
-		return seen;
 	}
 
 	// Feeds the player's program its commands and runs the test's own steps between them.
@@ -130,9 +95,9 @@ public class ShopTests
 		using FileServer server = new FileServer();
 		PutText(server, Feed + "packs.txt", "fruit2=featured\nnosuchpack=featured\n");
 		server.Put(Assets + "puzzles/fruit2/featured.jpg", FileServer.Picture(200, new Color32(0, 90, 200, 255)));
-		using Player player = new Player(NormalPlayer(), server.HostsOption);
+		using Player player = new Player(Player.Tutored(), server.HostsOption);
 		player.Send("click ButtonShop");
-		string shop = LookUntil(player, "label \"$2.99\"");
+		string shop = player.LookUntil("label \"$2.99\"");
 		Assert.Contains("label \"Fruit 2\"", shop);
 		Assert.Contains("label \"Premium\"", shop);
 		Assert.Contains("label \"$2.99\"", shop);
@@ -169,10 +134,10 @@ public class ShopTests
 		PutText(server, Feed + "options.txt", "updatecheck=31;\r\nsalemessage=Half price on Mist!;\r\n");
 		PutText(server, Feed + "packs.txt", "mist=sale2,30\r\nwinter2=hot\r\na line without a mark\r\n");
 		PutText(server, Feed + "packorder.txt", "mist\r\nwinter2\r\n");
-		string data = NormalPlayer();
+		string data = Player.Tutored();
 		using (Player player = new Player(data, server.HostsOption))
 		{
-			string update = LookUntil(player, "Update now?");
+			string update = player.LookUntil("Update now?");
 			Assert.Contains("label \"A new version of Jigsaw Puzzle Epic is available.\\n\\nUpdate now?\"", update);
 			player.Send("click GoButtonConfirm");
 			player.Send("wait 0.5");
@@ -230,15 +195,15 @@ public class ShopTests
 		player.Send("click Item-001/UiItem");
 		player.Send("wait 1");
 		player.Send("click Item-000/UiItem");
-		LookUntil(player, "Pieces:");
+		player.LookUntil("Pieces:");
 		player.Send("slide ScrollBarSize 0");
 		player.Send("click ButtonPlay");
-		LookUntil(player, "pieces: 4,");
+		player.LookUntil("pieces: 4,");
 		player.SolvePuzzle();
 		player.Send("wait 6");
 		Assert.DoesNotContain("Rate it", string.Join("\n", player.Send("look")));
 		player.Send("click TransformPanelBarFinishedMenu/ButtonNext");
-		LookUntil(player, "pieces: 4,");
+		player.LookUntil("pieces: 4,");
 		player.SolvePuzzle();
 		player.Send("wait 6");
 		string asked = string.Join("\n", player.Send("look"));
@@ -270,7 +235,7 @@ public class ShopTests
 	public void TheStartupAdIsAskedAsTheSavedOnlineOptionsSayAndTheGameGoesOnWithoutOne()
 	{
 		using FileServer server = new FileServer();
-		string asDefault = Player.Run(NormalPlayer(), "wait 1; look", server.HostsOption);
+		string asDefault = Player.Run(Player.Tutored(), "wait 1; look", server.HostsOption);
 		Assert.Contains("Chartboost.cacheInterstitial: Startup", asDefault);
 		Assert.Contains("AppLovin.PreloadInterstitial", asDefault);
 		Assert.Contains("panel StartupBehaviour", asDefault);
@@ -291,7 +256,7 @@ public class ShopTests
 	{
 		using FileServer server = new FileServer();
 		server.PutPuzzle("sample", "sample-001");
-		string data = NormalPlayer();
+		string data = Player.Tutored();
 		using (Player player = new Player(data, server.HostsOption))
 		{
 			player.Send("wait 151");
@@ -300,10 +265,10 @@ public class ShopTests
 			player.Send("click Item-001/UiItem");
 			player.Send("wait 1");
 			player.Send("click Item-000/UiItem");
-			LookUntil(player, "Pieces:");
+			player.LookUntil("Pieces:");
 			player.Send("slide ScrollBarSize 0");
 			player.Send("click ButtonPlay");
-			LookUntil(player, "pieces: 4,");
+			player.LookUntil("pieces: 4,");
 			player.SolvePuzzle();
 			player.Send("wait 3");
 			string log = player.Close();
@@ -324,7 +289,7 @@ public class ShopTests
 	{
 		using FileServer server = new FileServer();
 		PutText(server, Feed + "packs.txt", "fruit2=featured\n");
-		string data = NormalPlayer();
+		string data = Player.Tutored();
 		// The startup and resume ads are asked for, then the test's own call records the purchase and Buy succeeds.
 		string log = RunHere(data, server.HostsOption,
 			"wait 1", "pause", SixMinutesAway, "resume", "wait 1",
