@@ -251,7 +251,7 @@ public static class Commands
 		List<PuzzlePiece> pieces = Active<PuzzlePiece>().Where(p => p.tag == "Piece" && OnScreen(p.transform)).ToList();
 		foreach (PuzzlePiece piece in pieces)
 		{
-			Console.WriteLine("piece " + piece.name + " at " + Screen(piece.transform.TransformPoint(piece.TheCollider.center)) + (piece.IsLocked ? " locked" : ""));
+			Console.WriteLine("piece " + piece.name + " at " + Screen(piece.transform.TransformPoint(piece.TheCollider.center)) + (piece.Rotation != 0 ? " turned " + piece.Rotation * 90 : "") + (piece.IsLocked ? " locked" : ""));
 		}
 		Console.WriteLine("pieces: " + pieces.Count + ", locked: " + pieces.Count(p => p.IsLocked));
 	}

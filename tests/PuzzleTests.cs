@@ -33,11 +33,11 @@ public class PackPuzzleTests
 	}
 
 	// A 5 x 5 puzzle of the Samples pack, from the picture server, on a second launch.
-	static Player StartSamplePuzzle(FileServer server)
+	static Player StartSamplePuzzle(FileServer server, string options = "wait 0")
 	{
 		server.PutPuzzle("sample", "sample-001");
 		Player player = new Player(Player.LaunchedBefore(), server.HostsOption);
-		foreach (string command in new[] { "click GoButtonPlay", "wait 2", "click Item-001/UiItem", "wait 2", "click Item-000/UiItem", "wait 2", "click ButtonPlay", "wait 5" })
+		foreach (string command in ("click GoButtonPlay; wait 2; click Item-001/UiItem; wait 2; click Item-000/UiItem; wait 2; " + options + "; click ButtonPlay; wait 5").Split("; "))
 		{
 			player.Send(command);
 		}
@@ -57,6 +57,23 @@ public class PackPuzzleTests
 		player.Send("wait 3");
 		Dictionary<string, (int x, int y, bool locked)> after = Pieces(player.Send("look"));
 		Assert.True(after.Count(p => p.Value != before[p.Key]) > 20);
+	}
+
+	[Fact]
+	public void WithRotationOnPiecesStartTurnedAndATapTurnsOneAQuarterOn()
+	{
+		using FileServer server = new FileServer();
+		// Four pieces, so that none lies over another.
+		using Player player = StartSamplePuzzle(server, "slide ScrollBarSize 0; click ItemCheckboxRotate");
+		List<string> turned = player.Send("look").Where(l => l.Contains(" turned ")).ToList();
+		Assert.NotEmpty(turned);
+		Match piece = Regex.Match(turned[0], @"^piece (\S+) at \((-?\d+), (-?\d+)\) turned (\d+)");
+		player.Send("click GoButtonOK");
+		player.Send("tap " + piece.Groups[2].Value + " " + piece.Groups[3].Value);
+		player.Send("wait 1");
+		string after = player.Send("look").Single(l => l.StartsWith("piece " + piece.Groups[1].Value + " "));
+		int angle = (int.Parse(piece.Groups[4].Value) + 90) % 360;
+		Assert.Equal(angle == 0 ? "" : " turned " + angle, Regex.Match(after, @"( turned \d+)?$").Value);
 	}
 
 	// Drags the piece from where it is by the given offset; a piece lying over it is first put aside.
