@@ -1,5 +1,5 @@
-// What the scenes need beyond the generic rule, set by hand: the gesture recognizers that send their
-// messages to SceneMain, and the lists that a job needs non-empty.
+// What the scenes need beyond the generic rule, set by hand as their scene files would hold it: where
+// objects sit, which button sends which message, the labels' text IDs, and the lists a job needs.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
