@@ -55,7 +55,12 @@ public static class Hand
 		startup.ButtonTutorialMessage.SetActive(false);
 		Scenes.Button(startup.ButtonTutorialMessage, startup, "ButtonTutorialTouch");
 		Label(main.TheStartupBehaviour.GoButtonPlay, "PLAY PUZZLE");
-		Scenes.Button(main.TheStartupBehaviour.GoButtonPlay, main.TheGameMenuBehaviour, "ButtonPuzzles");
+		Scenes.Button(main.TheStartupBehaviour.GoButtonPlay, main, "ButtonPuzzles");
+		// The paused puzzle's overlay resumes it; the game's own banner shows no ad.
+		Scenes.Button(puzzle.GoPaused, main, "ButtonPause");
+		puzzle.GoPaused.SetActive(false);
+		Scenes.Button(main.TransformPanelNorvitiaAdBanner.gameObject, main, "ButtonNorvitiaBannerAd");
+		main.TransformPanelNorvitiaAdBanner.gameObject.SetActive(false);
 		main.SpriteCollectionMain = Placeholders.Main();
 		main.ScDataBackground = Placeholders.Collection("ScBackground-01", 1024, 768, "ScBackground-01");
 		main.SpriteBackground.SetSprite(main.ScDataBackground, 0);

@@ -145,7 +145,7 @@ public class PacksTests
 		Assert.Contains("pieces: 9, locked: 1", again.LookUntil("pieces: 9, locked: 1"));
 		again.Send("click GoButtonMenu");
 		again.Send("wait 1");
-		again.Send("click SceneMain/ButtonPuzzles");
+		again.Send("click TransformPanelBarGameMenu/ButtonPuzzles");
 		Assert.Contains("label \"In Progress\" at (236, 342)", again.LookUntil("label \"In Progress\" at (236, 342)"));
 		again.Send("tap 236 342");
 		Assert.Contains("label \"11%\"", again.LookUntil("label \"11%\""));
@@ -164,7 +164,7 @@ public class PacksTests
 		// Back in the list it was continued from: edit mode deletes it.
 		again.Send("click GoButtonMenu");
 		again.Send("wait 1");
-		again.Send("click SceneMain/ButtonPuzzles");
+		again.Send("click TransformPanelBarGameMenu/ButtonPuzzles");
 		again.Send("wait 2");
 		Assert.Contains("label \"Edit\"", Text(again.Send("look")));
 		again.Send("click ButtonEdit");
