@@ -34,17 +34,20 @@ public static class Placeholders
 			return TextAsset(new Texture2D(64, 64).EncodeToPNG());
 		}
 		Match set = Regex.Match(path, @"^sets/(\w+)/(\d+)x\2/ScSet\1\2x\2-(Pieces|PiecesShadow|Parts) Data/ScSet\1\2x\2-\3$");
-		Match atlas = Regex.Match(path, @"^setsatlases/ScSet(\w+?)(\d+)x\2-Parts-1x\.png$");
+		Match atlas = Regex.Match(path, @"^setsatlases/ScSet(\w+?)(\d+)x\2-Parts-([12])x\.png$");
 		Match found = set.Success ? set : atlas;
 		if (!found.Success || !PieceSets.Contains(found.Groups[1].Value) || !PacksBehaviour.PUZZLE_SIZE.Contains(int.Parse(found.Groups[2].Value)))
 		{
 			return null;
 		}
 		int size = int.Parse(found.Groups[2].Value);
+		// A piece's cell in board units; 2x art has two pixels a unit.
 		int cell = 600 / size;
+		int scale = atlas.Success ? int.Parse(atlas.Groups[3].Value) : (Globals.Is2x ? 2 : 1);
+		int pixels = cell * scale;
 		if (atlas.Success)
 		{
-			return TextAsset(PartsAtlas(cell).EncodeToPNG());
+			return TextAsset(PartsAtlas(pixels, scale).EncodeToPNG());
 		}
 		if (set.Groups[3].Value == "Parts")
 		{
@@ -53,22 +56,23 @@ public static class Placeholders
 			string[] names = new[] { "overlay", "mask", "shadow" }.SelectMany(k => new[] { "frame" }
 				.Concat(new[] { "left", "top", "right", "bottom" }.SelectMany(side => new[] { side + "-wall", side + "-hole", side + "-arm" }))
 				.Select(part => k + "-" + part)).ToArray();
-			return Collection(path, PartsAtlas(cell), names, names.Select(n => new Rect(n.StartsWith("mask") ? 0 : cell + 1, 1, cell - 1, cell - 1)).ToArray());
+			return Collection(path, PartsAtlas(pixels, scale), scale, names, names.Select(n => new Rect(n.StartsWith("mask") ? 0 : pixels + 1, 1, pixels - 1, pixels - 1)).ToArray());
 		}
-		return Collection(path, new Texture2D(ATLAS, ATLAS), Enumerable.Range(0, size * size).Select(i => i.ToString()).ToArray(),
-			Enumerable.Range(0, size * size).Select(i => new Rect(i % size * cell, 1 + i / size * cell, cell - 1, cell - 1)).ToArray());
+		return Collection(path, new Texture2D(ATLAS * scale, ATLAS * scale), scale, Enumerable.Range(0, size * size).Select(i => i.ToString()).ToArray(),
+			Enumerable.Range(0, size * size).Select(i => new Rect(i % size * pixels, 1 + i / size * pixels, pixels - 1, pixels - 1)).ToArray());
 	}
 
-	static Texture2D PartsAtlas(int cell)
+	static Texture2D PartsAtlas(int cell, int scale)
 	{
-		Texture2D texture = new Texture2D(ATLAS, ATLAS);
-		Color32[] pixels = new Color32[ATLAS * ATLAS];
+		int side = ATLAS * scale;
+		Texture2D texture = new Texture2D(side, side);
+		Color32[] pixels = new Color32[side * side];
 		Color32 open = new Color32(255, 0, 255, 255);
-		for (int y = ATLAS - cell; y < ATLAS; y++)
+		for (int y = side - cell; y < side; y++)
 		{
 			for (int x = 0; x < cell; x++)
 			{
-				pixels[x + y * ATLAS] = open;
+				pixels[x + y * side] = open;
 			}
 		}
 		texture.SetPixels32(pixels);
@@ -76,9 +80,10 @@ public static class Placeholders
 	}
 
 	// Sprites anchored at their top left, as the piece sets place them.
-	static tk2dSpriteCollectionData Collection(string name, Texture2D texture, string[] names, Rect[] regions)
+	static tk2dSpriteCollectionData Collection(string name, Texture2D texture, int scale, string[] names, Rect[] regions)
 	{
-		tk2dSpriteCollectionData data = tk2dSpriteCollectionData.CreateFromTexture(texture, null, names, regions, names.Select(n => Vector2.zero).ToArray());
+		tk2dSpriteCollectionSize size = new tk2dSpriteCollectionSize { pixelsPerMeter = scale };
+		tk2dSpriteCollectionData data = tk2dSpriteCollectionData.CreateFromTexture(texture, size, names, regions, names.Select(n => Vector2.zero).ToArray());
 		data.name = name;
 		return data;
 	}
