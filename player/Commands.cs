@@ -246,7 +246,8 @@ public static class Commands
 		if (puzzle != null && puzzle.gameObject.activeInHierarchy && puzzle.ArrayPieces != null)
 		{
 			// The board is the puzzle's 600 x 600 unit area.
-			Console.WriteLine("board from " + Screen(puzzle.transform.TransformPoint(new Vector3(-300, 300, 0))) + " to " + Screen(puzzle.transform.TransformPoint(new Vector3(300, -300, 0))));
+			Console.WriteLine("board from " + Screen(puzzle.transform.TransformPoint(new Vector3(-300, 300, 0))) + " to " + Screen(puzzle.transform.TransformPoint(new Vector3(300, -300, 0)))
+				+ (puzzle.fullPreview ? ", the full picture shown" : "") + (puzzle.paused ? ", paused" : ""));
 		}
 		List<PuzzlePiece> pieces = Active<PuzzlePiece>().Where(p => p.tag == "Piece" && OnScreen(p.transform)).ToList();
 		foreach (PuzzlePiece piece in pieces)
