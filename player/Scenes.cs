@@ -126,25 +126,24 @@ public static class Scenes
 		}
 	}
 
+	// A button for each Button* method, on the behaviour's own Go<Button> object where it has one,
+	// unless a button already sends that message.
 	static void AddButtons(Component component)
 	{
 		Type type = component.GetType();
+		foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 		{
-			foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+			if (!method.Name.StartsWith("Button") || method.GetParameters().Length != 0)
 			{
-				// The button is the behaviour's own Go<Button> object where it has one.
-				if (!method.Name.StartsWith("Button") || method.GetParameters().Length != 0)
-				{
-					continue;
-				}
-				string bare = "Go" + method.Name.Substring("Button".Length);
-				GameObject button = type.GetFields().Where(f => f.FieldType == typeof(GameObject)
-					&& (f.Name.StartsWith("Go" + method.Name) || f.Name == bare)).Select(f => f.GetValue(component) as GameObject).FirstOrDefault();
-				if ((button == null || button.GetComponent<tk2dUIItem>() == null)
-					&& !scene.OfType<tk2dUIItem>().Any(i => i.sendMessageTarget == component.gameObject && i.SendMessageOnClickMethodName == method.Name))
-				{
-					Button(button ?? Child(component.transform, method.Name), component, method.Name);
-				}
+				continue;
+			}
+			string bare = "Go" + method.Name.Substring("Button".Length);
+			GameObject button = type.GetFields().Where(f => f.FieldType == typeof(GameObject)
+				&& (f.Name.StartsWith("Go" + method.Name) || f.Name == bare)).Select(f => f.GetValue(component) as GameObject).FirstOrDefault();
+			if ((button == null || button.GetComponent<tk2dUIItem>() == null)
+				&& !scene.OfType<tk2dUIItem>().Any(i => i.sendMessageTarget == component.gameObject && i.SendMessageOnClickMethodName == method.Name))
+			{
+				Button(button ?? Child(component.transform, method.Name), component, method.Name);
 			}
 		}
 	}
@@ -204,6 +203,7 @@ public static class Scenes
 				return found;
 			}
 		}
+		// The scene's camera is a tk2dCamera (which brings its Camera), standing back from the board.
 		if (type == typeof(Camera))
 		{
 			tk2dCamera camera = Child(owner.transform, name).AddComponent<tk2dCamera>();
