@@ -285,11 +285,12 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void APurchaseTheStoreRecordedUnlocksThePackAndStopsTheAds()
+	public void PurchasesTheStoreRecordedUnlockTheirPacksStopTheAdsAndLetACustomPhotoPlay()
 	{
 		using FileServer server = new FileServer();
 		PutText(server, Feed + "packs.txt", "fruit2=featured\n");
 		string data = Player.Tutored();
+		File.WriteAllBytes(Path.Combine(data, "album.jpg"), FileServer.Picture(700, new Color32(10, 200, 90, 255)));
 		// The startup and resume ads are asked for, then the test's own call records the purchase and Buy succeeds.
 		string log = RunHere(data, server.HostsOption,
 			"wait 1", "pause", SixMinutesAway, "resume", "wait 1",
@@ -297,9 +298,18 @@ public class ShopTests
 			"click ButtonShop", "wait 1", "click TransformItems/Item-000/UiItem", "wait 1", "click GoButtonBuy", "wait 1", "look",
 			"click GoButtonOK", "wait 1", "look",
 			"pause", SixMinutesAway, "resume", "wait 1",
-			(Action)(() => Console.WriteLine("# ads " + Globals.TheOptions.KulFyr + " " + OnlineOptions.showad1 + OnlineOptions.showad2 + OnlineOptions.showad3 + OnlineOptions.showad4)));
+			(Action)(() => Console.WriteLine("# ads " + Globals.TheOptions.KulFyr + " " + OnlineOptions.showad1 + OnlineOptions.showad2 + OnlineOptions.showad3 + OnlineOptions.showad4)),
+			(Action)(() => { Unibiller.TestRecordPurchase(BuyBehaviour.ID_PREMIUM); Console.WriteLine("# premium"); }),
+			"click TransformPanelBarGameMenu/ButtonOptions", "wait 1", "click ButtonRestorePurchases", "wait 2", "look", "click GoButtonOK", "wait 1",
+			"click ButtonClose", "wait 1", "click GoButtonMenu", "wait 1", "click TransformPanelBarGameMenu/ButtonPuzzles", "wait 2", "slide GoPacksList/Scrollbar 1", "look", "tap 512 20", "wait 1",
+			"click GoButtonCustomPhoto", "album " + Path.Combine(data, "album.jpg"), "look", "click GoGameOptions/ButtonPlay", "wait 5", "look");
 		string before = log.Substring(0, log.IndexOf("# recorded"));
-		string after = log.Substring(log.IndexOf("# recorded"));
+		string after = log.Substring(log.IndexOf("# recorded"), log.IndexOf("# premium") - log.IndexOf("# recorded"));
+		// A restore finds the premium purchase, and the album's photo then plays.
+		string premium = log.Substring(log.IndexOf("# premium"));
+		Assert.Contains("label \"Your purchases have been restored.\"", premium);
+		Assert.Contains("label \"A puzzle made from your own photo.\"", premium);
+		Assert.Contains("pieces: 25, locked: 0", premium);
 		Assert.Equal(2, Count(before, "Chartboost.cacheInterstitial: Startup"));
 		Assert.Contains("Unibiller.initiatePurchase: fruit2", after);
 		Assert.Contains("Purchase OK: fruit2", after);

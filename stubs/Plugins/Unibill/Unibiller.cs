@@ -58,11 +58,19 @@ public static class Unibiller
 		});
 	}
 
+	// Each recorded purchase comes back as a completed purchase, then the restore ends.
 	public static void restoreTransactions()
 	{
 		Log("restoreTransactions");
 		ServiceAnswers.Later(() =>
 		{
+			foreach (PurchasableItem item in items.Values.Where(i => GetPurchaseCount(i) > 0).ToList())
+			{
+				if (onPurchaseCompleteEvent != null)
+				{
+					onPurchaseCompleteEvent(new PurchaseEvent(item));
+				}
+			}
 			if (onTransactionsRestored != null)
 			{
 				onTransactionsRestored(true);
