@@ -12,6 +12,20 @@ public static class Hand
 		Scenes.Add<tk2dTextMesh>(go.transform, "Label").gameObject.AddComponent<TextBehavior>().TextID = textId;
 	}
 
+	// A panel's list: its contents slide in its scroll area, moved by its scrollbar, which the panel's
+	// scroll helper fades (the area the rule made for the helper is not the scene's).
+	static void ScrollList(tk2dUIScrollableArea area, tk2dUIScrollbar bar, Transform contents, ScrollHelperBehavior helper)
+	{
+		if (contents != null)
+		{
+			contents.parent = area.transform;
+			area.contentContainer = contents.gameObject;
+		}
+		area.scrollBar = bar;
+		helper.scrollArea.gameObject.SetActive(false);
+		helper.scrollArea = area;
+	}
+
 	public static void Set(List<Component> scene)
 	{
 		SceneMain main = scene.OfType<SceneMain>().FirstOrDefault();
@@ -72,10 +86,7 @@ public static class Hand
 		// The pack list slides inside its scroll area under GoPacksList, moved by the list's scrollbar.
 		packs.ScrollableArea.transform.parent = packs.GoPacksList.transform;
 		packs.Scrollbar.transform.parent = packs.GoPacksList.transform;
-		packs.TransformListParent.parent = packs.ScrollableArea.transform;
-		packs.ScrollableArea.contentContainer = packs.TransformListParent.gameObject;
-		packs.ScrollableArea.scrollBar = packs.Scrollbar;
-		packs.ScrollHelper.scrollArea = packs.ScrollableArea;
+		ScrollList(packs.ScrollableArea, packs.Scrollbar, packs.TransformListParent, packs.ScrollHelper);
 		// A puzzle's options (size slider, stars, rotation, preview, Play) sit under GoGameOptions.
 		foreach (Component option in new Component[] { packs.LabelSize, packs.ScrollBarSize, packs.Label2ndStar, packs.Label3rdStar, packs.LabelDescription,
 			packs.ItemCheckboxRotate, packs.ToggleRotate, packs.TransformWaiting, packs.GoSpritePreview.transform, packs.GoPreviewShadow.transform }.Concat(packs.SpriteStars))
@@ -109,11 +120,7 @@ public static class Hand
 		// Options, goals, credits, help, share (issue 8):
 		OptionsBehaviour optionsPanel = main.TheOptionsBehaviour;
 		// The options list: its rows slide in the scroll area; a row's checkbox and button go with the row.
-		optionsPanel.TransformContents.parent = optionsPanel.ScrollableArea.transform;
-		optionsPanel.ScrollableArea.contentContainer = optionsPanel.TransformContents.gameObject;
-		optionsPanel.ScrollableArea.scrollBar = optionsPanel.Scrollbar;
-		optionsPanel.ScrollHelper.scrollArea.gameObject.SetActive(false);
-		optionsPanel.ScrollHelper.scrollArea = optionsPanel.ScrollableArea;
+		ScrollList(optionsPanel.ScrollableArea, optionsPanel.Scrollbar, optionsPanel.TransformContents, optionsPanel.ScrollHelper);
 		foreach (GameObject row in new[] { optionsPanel.GoItemDownloadHD, optionsPanel.GoItemFullscreen, optionsPanel.GoItemRestorePurchases, optionsPanel.GoItemPromoCode, optionsPanel.GoItemGameCenter })
 		{
 			row.transform.parent = optionsPanel.TransformContents;
@@ -173,17 +180,11 @@ public static class Hand
 
 		// The goal rows slide in the goals' scroll area, moved by its scrollbar.
 		GoalList goalList = main.TheGoalList;
-		goalList.TransformListParent.parent = goalList.ScrollableArea.transform;
-		goalList.ScrollableArea.contentContainer = goalList.TransformListParent.gameObject;
-		goalList.ScrollableArea.scrollBar = goalList.Scrollbar;
-		goalList.ScrollHelper.scrollArea.gameObject.SetActive(false);
-		goalList.ScrollHelper.scrollArea = goalList.ScrollableArea;
+		ScrollList(goalList.ScrollableArea, goalList.Scrollbar, goalList.TransformListParent, goalList.ScrollHelper);
 
 		// The credits: the address is the scene's own text (the names come with the text tables).
 		CreditsBehaviour creditsPanel = main.TheCreditsBehaviour;
-		creditsPanel.ScrollableArea.scrollBar = creditsPanel.Scrollbar;
-		creditsPanel.ScrollHelper.scrollArea.gameObject.SetActive(false);
-		creditsPanel.ScrollHelper.scrollArea = creditsPanel.ScrollableArea;
+		ScrollList(creditsPanel.ScrollableArea, creditsPanel.Scrollbar, null, creditsPanel.ScrollHelper);
 		creditsPanel.LabelCreditsUrl.text = "www.studio.example";
 
 		// The help shows the gestures by name.
