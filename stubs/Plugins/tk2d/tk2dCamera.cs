@@ -4,7 +4,6 @@ using UnityEngine;
 [RequireComponent(typeof(Camera))]
 public class tk2dCamera : MonoBehaviour
 {
-	public int nativeResolutionWidth = 1024;
 	public int nativeResolutionHeight = 768;
 	public tk2dCameraResolutionOverride[] resolutionOverride = new tk2dCameraResolutionOverride[] { new tk2dCameraResolutionOverride() };
 

@@ -9,16 +9,10 @@ namespace UnityEngine
 
 		internal static LogCallback logCallback;
 		internal static string levelName = "";
-		internal static int levelIndex = -1;
 
 		public static string loadedLevelName
 		{
 			get { return levelName; }
-		}
-
-		public static int loadedLevel
-		{
-			get { return levelIndex; }
 		}
 
 		// The level is loaded at the end of the frame (EngineHost.Step); the operation is done then.

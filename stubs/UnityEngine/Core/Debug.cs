@@ -12,11 +12,6 @@ namespace UnityEngine
 			Write(LogType.Log, Convert.ToString(message), "");
 		}
 
-		public static void LogWarning(object message, Object context = null)
-		{
-			Write(LogType.Warning, Convert.ToString(message), "");
-		}
-
 		public static void LogError(object message, Object context = null)
 		{
 			Write(LogType.Error, Convert.ToString(message), "");

@@ -28,7 +28,6 @@ namespace UnityEngine
 		}
 
 		private static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-		private static readonly List<string> sceneOrder = new List<string>();
 		private static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -47,10 +46,6 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action build)
 		{
-			if (!scenes.ContainsKey(name))
-			{
-				sceneOrder.Add(name);
-			}
 			scenes[name] = build;
 		}
 
@@ -70,7 +65,6 @@ namespace UnityEngine
 			}
 			Compact();
 			Application.levelName = name;
-			Application.levelIndex = sceneOrder.IndexOf(name);
 			loading++;
 			try
 			{
@@ -168,7 +162,6 @@ namespace UnityEngine
 			pendingLevelOperation = null;
 			QuitRequested = false;
 			Application.levelName = "";
-			Application.levelIndex = -1;
 			Application.logCallback = null;
 			Time.Reset();
 			loading = 0;

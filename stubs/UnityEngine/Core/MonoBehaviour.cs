@@ -60,13 +60,5 @@ namespace UnityEngine
 				EngineHost.StopCoroutine(routine);
 			}
 		}
-
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine c in EngineHost.coroutines.Where(c => c.owner == this).ToList())
-			{
-				EngineHost.StopCoroutine(c);
-			}
-		}
 	}
 }

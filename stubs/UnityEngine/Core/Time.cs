@@ -20,11 +20,6 @@ namespace UnityEngine
 			get { return delta; }
 		}
 
-		public static float realtimeSinceStartup
-		{
-			get { return (float)realClock; }
-		}
-
 		public static int frameCount
 		{
 			get { return frames; }

@@ -3,18 +3,10 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		private static int currentSeed;
 		private static System.Random generator = new System.Random(0);
-
-		public static int seed
-		{
-			get { return currentSeed; }
-			set { InitState(value); }
-		}
 
 		public static void InitState(int newSeed)
 		{
-			currentSeed = newSeed;
 			generator = new System.Random(newSeed);
 		}
 

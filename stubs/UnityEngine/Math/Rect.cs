@@ -20,11 +20,6 @@ namespace UnityEngine
 		{
 		}
 
-		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-		{
-			return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-		}
-
 		public Vector2 position
 		{
 			get { return new Vector2(x, y); }

@@ -66,11 +66,6 @@ namespace UnityEngine
 			set { aspectOverride = value; }
 		}
 
-		public void ResetAspect()
-		{
-			aspectOverride = -1f;
-		}
-
 		// Screen pixels (0,0 bottom-left; z = distance in front of the camera) to world space.
 		public Vector3 ScreenToWorldPoint(Vector3 position)
 		{

@@ -1,10 +1,9 @@
-// Stand-in for the Unity engine: Collider (the base of colliders: enabled, trigger flag, world bounds).
+// Stand-in for the Unity engine: Collider (the base of colliders: enabled, world bounds).
 namespace UnityEngine
 {
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 
 		// The local box that the collider covers, in its transform's space.
 		internal virtual Bounds LocalBox

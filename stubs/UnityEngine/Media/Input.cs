@@ -14,8 +14,6 @@ namespace UnityEngine
 		private static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
 		private static List<Touch> currentTouches = new List<Touch>();
 
-		public static bool multiTouchEnabled = true;
-
 		public static Vector3 mousePosition
 		{
 			get { return mouse; }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: SystemInfo (plain values of an Android phone, settable by the player).
+// Stand-in for the Unity engine: SystemInfo (plain values of an Android phone).
 namespace UnityEngine
 {
 	public enum DeviceType

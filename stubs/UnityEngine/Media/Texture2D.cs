@@ -72,19 +72,6 @@ namespace UnityEngine
 			return pixels[y * texWidth + x];
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			return ToColor(At(x, y));
-		}
-
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x >= 0 && y >= 0 && x < texWidth && y < texHeight)
-			{
-				pixels[y * texWidth + x] = Store(ToColor32(color));
-			}
-		}
-
 		public Color[] GetPixels()
 		{
 			return GetPixels(0, 0, texWidth, texHeight);
