@@ -82,7 +82,7 @@ public static class Hand
 		main.TheSoundCore.AudioSources = Enumerable.Range(1, 3).Select(i => Scenes.Add<AudioSource>(main.TheSoundCore.transform, "AudioSource" + i)).ToArray();
 		PacksBehaviour packs = main.ThePacksBehaviour;
 		packs.SpriteStars = Enumerable.Range(1, 3).Select(i => Scenes.Add<tk2dSprite>(packs.transform, "SpriteStar" + i)).ToArray();
-		// Packs and pictures (issue 7):
+		// Packs and pictures:
 		// The pack list slides inside its scroll area under GoPacksList, moved by the list's scrollbar.
 		packs.ScrollableArea.transform.parent = packs.GoPacksList.transform;
 		packs.Scrollbar.transform.parent = packs.GoPacksList.transform;
@@ -117,7 +117,7 @@ public static class Hand
 			prefab.GetComponent<PackBase>().UiItem.gameObject.AddComponent<BoxCollider>().size = new Vector3(PacksBehaviour.PACK_ITEM_WIDTH * 2 - 10, PacksBehaviour.PACK_ITEM_WIDTH * 2 - 10, 1);
 		}
 
-		// Options, goals, credits, help, share (issue 8):
+		// Options, goals, credits, help, share:
 		OptionsBehaviour optionsPanel = main.TheOptionsBehaviour;
 		// The options list: its rows slide in the scroll area; a row's checkbox and button go with the row.
 		ScrollList(optionsPanel.ScrollableArea, optionsPanel.Scrollbar, optionsPanel.TransformContents, optionsPanel.ScrollHelper);
@@ -201,7 +201,7 @@ public static class Hand
 			Label(shareButton, button.textId);
 		}
 
-		// Shop, feed, rate prompt, ads (issue 9):
+		// Shop, feed, rate prompt, ads:
 		// The message box's OK button confirms; each button's label sits on it; the rate buttons and text sit in GoRate.
 		MessageBoxBehaviour box = main.TheMessageBoxBehaviour;
 		Scenes.Button(box.GoButtonOK, box, "ButtonConfirm");

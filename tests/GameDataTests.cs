@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -50,8 +51,10 @@ public class GameDataTests
 			Globals.GameLanguage = language;
 			TextManager table = new TextManager();
 			table.ReadFile(Globals.GetLanguageString());
-			Assert.False(string.IsNullOrEmpty(table.GetText("LANGUAGENAME")), language.ToString());
-			Assert.False(string.IsNullOrEmpty(table.GetText("OK")), language.ToString());
+			foreach (string header in Resources.Load<TextAsset>("text/english").text.Split("\r\n").Where(l => l.StartsWith("[")))
+			{
+				Assert.False(string.IsNullOrEmpty(table.GetText(header.Trim('[', ']'))), language + " " + header);
+			}
 		}
 		Assert.Equal("", english.GetText("NO SUCH ID"));
 	}

@@ -1,14 +1,9 @@
-// Stand-in for the Unity engine: Random (seedable, deterministic: a System.Random seeded with 0 until told otherwise).
+// Stand-in for the Unity engine: Random (deterministic: a System.Random seeded with 0).
 namespace UnityEngine
 {
 	public static class Random
 	{
 		private static System.Random generator = new System.Random(0);
-
-		public static void InitState(int newSeed)
-		{
-			generator = new System.Random(newSeed);
-		}
 
 		// In [0, 1], both ends included.
 		public static float value
