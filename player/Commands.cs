@@ -70,7 +70,6 @@ public static class Commands
 			break;
 		case "pause":
 			EngineHost.SetPaused(true);
-			EngineHost.Step();
 			break;
 		case "resume":
 			EngineHost.SetPaused(false);
@@ -95,7 +94,7 @@ public static class Commands
 
 	static void Click(string name)
 	{
-		tk2dUIItem item = Active<tk2dUIItem>().FirstOrDefault(i => Path(i.transform).EndsWith(name) && (Path(i.transform) == name || Path(i.transform).EndsWith("/" + name)));
+		tk2dUIItem item = Shown<tk2dUIItem>().FirstOrDefault(i => Path(i.transform).EndsWith(name) && (Path(i.transform) == name || Path(i.transform).EndsWith("/" + name)));
 		if (item == null)
 		{
 			Console.WriteLine("no button " + name);
@@ -108,7 +107,7 @@ public static class Commands
 	// Moves a slider (a scrollbar) to VALUE (0 to 1) and lets go of its knob.
 	static void Slide(string name, float value)
 	{
-		tk2dUIScrollbar bar = Active<tk2dUIScrollbar>().FirstOrDefault(b => Path(b.transform) == name || Path(b.transform).EndsWith("/" + name));
+		tk2dUIScrollbar bar = Shown<tk2dUIScrollbar>().FirstOrDefault(b => Path(b.transform) == name || Path(b.transform).EndsWith("/" + name));
 		if (bar == null)
 		{
 			Console.WriteLine("no slider " + name);

@@ -13,9 +13,11 @@ public static class Hand
 	}
 
 	// A panel's list: its contents slide in its scroll area, moved by its scrollbar, which the panel's
-	// scroll helper fades (the area the rule made for the helper is not the scene's).
-	static void ScrollList(tk2dUIScrollableArea area, tk2dUIScrollbar bar, Transform contents, ScrollHelperBehavior helper)
+	// scroll helper fades (the area the rule made for the helper is not the scene's). The area sits at
+	// the top of the list's window, where its first row starts.
+	static void ScrollList(tk2dUIScrollableArea area, tk2dUIScrollbar bar, Transform contents, ScrollHelperBehavior helper, float top = 0f)
 	{
+		area.transform.localPosition = new Vector3(0f, top, 0f);
 		if (contents != null)
 		{
 			contents.parent = area.transform;
@@ -50,6 +52,10 @@ public static class Hand
 		piece.TheCollider = piece.gameObject.AddComponent<BoxCollider>();
 		piece.gameObject.tag = "Piece";
 		puzzle.PrefabPieceShadow.gameObject.AddComponent<tk2dSprite>();
+
+		// The time's shadow and the description go with the label and the object the game shows and hides.
+		main.TextTimeShadow.transform.parent = main.TextTime.transform;
+		puzzle.LabelDescription.transform.parent = puzzle.GoDescription.transform;
 
 		Tutorial tutorial = main.TheTutorial;
 		tutorial.LabelTutorialMessage.transform.parent = tutorial.GoTutorialMessage.transform;
@@ -109,6 +115,13 @@ public static class Hand
 		main.TransformPanelBarBackMenu.gameObject.SetActive(false);
 		PackItem tile = packs.PrefabPackItem.GetComponent<PackItem>();
 		tile.TextProgressShadow.transform.parent = tile.TextProgress.transform;
+		// The shop's featured bar slides its tiles in its own scroll area.
+		PackFeatured featured = packs.PrefabPackFeatured.GetComponent<PackFeatured>();
+		featured.TransformItems.parent = featured.ScrollableArea.transform;
+		featured.ScrollableArea.contentContainer = featured.TransformItems.gameObject;
+		featured.ScrollableArea.scrollAxes = tk2dUIScrollableArea.Axes.XAxis;
+		PackGroup group = packs.PrefabPackGroup.GetComponent<PackGroup>();
+		group.LabelBanner.transform.parent = group.GoBanner.transform;
 		// The yes/no box's Yes (continue, delete) confirms as the OK button does.
 		Scenes.Button(main.TheMessageBoxBehaviour.GoButtonConfirm, main.TheMessageBoxBehaviour, "ButtonConfirm");
 		// A pack tile is touched on its picture: its item carries a collider of the tile's size.
@@ -119,8 +132,13 @@ public static class Hand
 
 		// Options, goals, credits, help, share:
 		OptionsBehaviour optionsPanel = main.TheOptionsBehaviour;
+		// Download all's progress popup carries its bar; it shows only while a download runs.
+		main.TheAutoDownloadManager.Scrollbar.transform.parent = main.TransformPanelAutoProgress;
+		main.TransformPanelAutoProgress.gameObject.SetActive(false);
 		// The options list: its rows slide in the scroll area; a row's checkbox and button go with the row.
-		ScrollList(optionsPanel.ScrollableArea, optionsPanel.Scrollbar, optionsPanel.TransformContents, optionsPanel.ScrollHelper);
+		// The options and goals lists fill the screen; the pack list the lower half.
+		float screenTop = main.tk2dCameraGame.ScreenExtents.height / 2f;
+		ScrollList(optionsPanel.ScrollableArea, optionsPanel.Scrollbar, optionsPanel.TransformContents, optionsPanel.ScrollHelper, screenTop - OptionsBehaviour.LIST_OFFSET);
 		foreach (GameObject row in new[] { optionsPanel.GoItemDownloadHD, optionsPanel.GoItemFullscreen, optionsPanel.GoItemRestorePurchases, optionsPanel.GoItemPromoCode, optionsPanel.GoItemGameCenter })
 		{
 			row.transform.parent = optionsPanel.TransformContents;
@@ -180,7 +198,7 @@ public static class Hand
 
 		// The goal rows slide in the goals' scroll area, moved by its scrollbar.
 		GoalList goalList = main.TheGoalList;
-		ScrollList(goalList.ScrollableArea, goalList.Scrollbar, goalList.TransformListParent, goalList.ScrollHelper);
+		ScrollList(goalList.ScrollableArea, goalList.Scrollbar, goalList.TransformListParent, goalList.ScrollHelper, screenTop - GoalList.LIST_OFFSET);
 
 		// The credits: the address is the scene's own text (the names come with the text tables).
 		CreditsBehaviour creditsPanel = main.TheCreditsBehaviour;

@@ -193,11 +193,12 @@ public static class Scenes
 		{
 			return null;
 		}
-		// A scene behaviour that SceneMain holds is the scene's only one; others are made per field.
+		// A scene behaviour that SceneMain holds is the scene's only live one (a prefab template's is
+		// not); others are made per field.
 		bool shared = (type.Assembly == Game && typeof(SceneMain).GetFields().Any(f => f.FieldType == type)) || typeof(Camera).IsAssignableFrom(type) || type == typeof(tk2dCamera) || type == typeof(DragRecognizer);
 		if (shared)
 		{
-			Component found = scene.FirstOrDefault(c => type.IsInstanceOfType(c));
+			Component found = scene.FirstOrDefault(c => type.IsInstanceOfType(c) && !InTemplate(c.transform));
 			if (found != null)
 			{
 				return found;
@@ -231,6 +232,11 @@ public static class Scenes
 		Component child = Child(parent, name).AddComponent(type);
 		scene.Add(child);
 		return child;
+	}
+
+	static bool InTemplate(Transform t)
+	{
+		return t != null && ((t.name.StartsWith("Prefab") && !t.gameObject.activeSelf) || InTemplate(t.parent));
 	}
 
 	static Type PrefabBehaviour(string fieldName)

@@ -77,14 +77,20 @@ public class OptionsTests
 	{
 		using FileServer server = new FileServer();
 		server.Put("app/feed/options.txt", System.Text.Encoding.UTF8.GetBytes("code=SPRING;\r\n"));
+		server.PutPuzzle("sample", "sample-001");
 		string data = Player.LaunchedBefore();
-		string output = Player.Run(data, OPTIONS + "; click ButtonPromoCode; type autumn; look; click GoButtonOK; click ButtonRestorePurchases; wait 1; look; click GoButtonOK; click ButtonResetPuzzles; look; click GoButtonConfirm; wait 4; click ButtonDownloadPuzzles; look", server.HostsOption);
+		string output = Player.Run(data, OPTIONS + "; click ButtonPromoCode; type autumn; look; click GoButtonOK; click ButtonRestorePurchases; wait 1; look; click GoButtonOK; click ButtonResetPuzzles; look; click GoButtonConfirm; wait 4; click ButtonDownloadPuzzles; look; wait 60; look", server.HostsOption);
 		string[] looks = output.Split("pieces: ");
 		Assert.Contains("label \"Invalid code.\"", looks[0]);
 		Assert.Contains("label \"No purchases were found to restore.\"", looks[1]);
 		Assert.Contains("label \"Reset all puzzles? All progress will be lost.\"", looks[2]);
 		Assert.Contains("label \"Downloading pack...\"", looks[3]);
 		Assert.DoesNotContain("GoButtonConfirm", looks[3]);
+		// Download all shows its progress until every shown pack's pictures are fetched.
+		Assert.Contains("slider SceneMain/TransformPanelAutoProgress/Scrollbar", looks[3]);
+		Assert.DoesNotContain("TransformPanelAutoProgress", looks[4]);
+		Assert.True(File.Exists(Path.Combine(data, "puzzles/sample/sample-001.bin")));
+		Assert.True(File.Exists(Path.Combine(data, "puzzles/sample/sample-001-preview.bin")));
 
 		// Without a code from the feed the promo code row is hidden.
 		Assert.DoesNotContain("ButtonPromoCode", Player.Run(Player.LaunchedBefore(), OPTIONS + "; look"));
@@ -134,7 +140,7 @@ public class OptionsTests
 		Assert.Contains("label \"5\"", top);
 		player.Send("slide TransformPanelMainGoals/Scrollbar 1");
 		string bottom = string.Join("\n", player.Send("look"));
-		Assert.Contains("label \"Progress: 1 / 500\"", bottom);
+		Assert.Contains("label \"Collect 2000 stars\"", bottom);
 		Assert.Contains("label \"Progress: 5 / 100\"", bottom);
 		Assert.DoesNotContain("Complete a puzzle with 9 pieces", bottom);
 	}
@@ -148,11 +154,14 @@ public class OptionsTests
 		using FileServer server = new FileServer();
 		server.PutPuzzle("sample", "sample-001");
 		string output = Player.Run(Player.LaunchedBefore(), OPTIONS + "; click ButtonRestorePurchases; click ButtonRestorePurchases; wait 1; click GoButtonOK; look; click GoButtonOK; look"
-			+ "; click ButtonClose; click GoButtonPlay; wait 2; click Item-001/UiItem; wait 2; click Item-000/UiItem; wait 2; click ButtonPlay; wait 5; key menu; wait 1; look", server.HostsOption);
+			+ "; click ButtonClose; click GoButtonMenu; click TransformPanelBarGameMenu/ButtonPuzzles; wait 2; click Item-001/UiItem; wait 2; click Item-000/UiItem; wait 2; click ButtonPlay; wait 5; key menu; wait 1; look; click TransformPanelBarPuzzleMenu/ButtonClose; wait 1; click TransformPanelBarPuzzleMenu/ButtonClose; wait 1; look", server.HostsOption);
 		string[] looks = output.Split("pieces: ");
 		Assert.Contains("label \"No purchases were found to restore.\"", looks[0]);
 		Assert.DoesNotContain("No purchases were found to restore.", looks[1]);
 		Assert.Contains("panel PuzzleMenuBehaviour", looks[2]);
+		// A button of a menu that has slid away can't be touched.
+		Assert.Contains("no button TransformPanelBarPuzzleMenu/ButtonClose", looks[3]);
+		Assert.DoesNotContain("panel PuzzleMenuBehaviour", looks[3]);
 	}
 
 	[Fact]

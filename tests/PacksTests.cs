@@ -75,10 +75,14 @@ public class PacksTests
 			Assert.Contains("label \"Pieces: 9\"", Text(player.Send("look")));
 			player.Send("click GoGameOptions/ButtonPlay");
 			Assert.Contains("pieces: 9, locked: 0", player.LookUntil("pieces: 9, locked: 0"));
+			// The next puzzle's picture, now on the server, is fetched when this one is finished.
+			server.Put(Assets + "puzzles/sample/sample-002.jpg", Picture(600, 600));
 			player.SolvePuzzle();
 			Assert.Contains("panel FinishedMenuBehaviour", player.LookUntil("panel FinishedMenuBehaviour"));
+			player.Send("wait 2");
 			player.Close();
 		}
+		Assert.True(File.Exists(Path.Combine(data, "puzzles/sample/sample-002.bin")));
 		Assert.True(File.Exists(Path.Combine(data, "puzzles/sample/sample-001.bin")));
 		Assert.True(File.Exists(Path.Combine(data, "puzzles/sample/sample-005-preview.bin")));
 		Assert.False(File.Exists(Path.Combine(data, "puzzles/sample/sample-003.bin")));

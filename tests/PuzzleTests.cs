@@ -14,6 +14,9 @@ public class PuzzleTests
 		string started = string.Join("\n", player.Send("look"));
 		Assert.Contains("label \"Drag the pieces into place. Pinch to zoom.\"", started);
 		Assert.Contains("pieces: 9, locked: 0", started);
+		// The time (off by default) and the description are not shown while playing.
+		Assert.DoesNotContain("label \"00:00\"", started);
+		Assert.DoesNotContain("Your first puzzle", started);
 
 		player.SolvePuzzle();
 		player.Send("wait 3");
@@ -21,6 +24,10 @@ public class PuzzleTests
 		Assert.Contains("panel FinishedMenuBehaviour", finished);
 		Assert.Contains("TransformPanelBarFinishedMenu/ButtonNext", finished);
 		Assert.DoesNotContain("Drag the pieces into place", finished);
+		Assert.DoesNotContain("Your first puzzle", finished);
+		// A tap on the finished board shows its description.
+		player.Send("tap 300 600");
+		Assert.Contains("label \"Your first puzzle: drag the pieces into place.\"", string.Join("\n", player.Send("look")));
 	}
 }
 
@@ -116,5 +123,17 @@ public class PackPuzzleTests
 		Assert.Equal((392, 504, true), now["01x01"]);
 		Assert.Equal((512, 504, true), now["02x01"]);
 		Assert.Equal(23, now.Values.Count(v => !v.locked));
+
+		// With the time shown, the clock stands still while the game is in the background.
+		foreach (string command in "click GoButtonMenu; wait 1; click TransformPanelBarGameMenu/ButtonOptions; wait 1; click ItemCheckboxTime; click ButtonClose; wait 2".Split("; "))
+		{
+			player.Send(command);
+		}
+		string time = Regex.Match(string.Join("\n", player.Send("look")), "label \"00:0\\d\"").Value;
+		Assert.NotEmpty(time);
+		player.Send("pause");
+		player.Send("wait 10");
+		player.Send("resume");
+		Assert.Contains(time, string.Join("\n", player.Send("look")));
 	}
 }

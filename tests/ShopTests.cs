@@ -116,6 +116,8 @@ public class ShopTests
 		Assert.Contains("label \"Buy $2.99\"", after);
 		Assert.DoesNotContain("could not be completed", after);
 
+		player.Send("click ButtonPanelBarBack");
+		player.Send("wait 1");
 		player.Send("click TransformPanelBarGameMenu/ButtonOptions");
 		player.Send("wait 1");
 		player.Send("click ButtonRestorePurchases");
@@ -308,7 +310,6 @@ public class ShopTests
 		// A restore finds the premium purchase, and the album's photo then plays.
 		string premium = log.Substring(log.IndexOf("# premium"));
 		Assert.Contains("label \"Your purchases have been restored.\"", premium);
-		Assert.Contains("label \"A puzzle made from your own photo.\"", premium);
 		Assert.Contains("pieces: 25, locked: 0", premium);
 		Assert.Equal(2, Count(before, "Chartboost.cacheInterstitial: Startup"));
 		Assert.Contains("Unibiller.initiatePurchase: fruit2", after);

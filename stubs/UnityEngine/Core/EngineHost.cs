@@ -17,6 +17,7 @@ namespace UnityEngine
 		public static Dictionary<string, string> HostMap = new Dictionary<string, string>();
 		public static float FrameTime = 1f / 60f;
 		public static bool QuitRequested;
+		private static bool paused;
 		// What Application.internetReachability reports (the device's network).
 		public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
@@ -80,8 +81,14 @@ namespace UnityEngine
 			}
 		}
 
+		// A frame. An application in the background gets none: its time passes without Update.
 		public static void Step()
 		{
+			if (paused)
+			{
+				Time.realClock += FrameTime;
+				return;
+			}
 			Time.Advance(FrameTime);
 			for (bool any = true; any;)
 			{
@@ -140,6 +147,7 @@ namespace UnityEngine
 
 		public static void SetPaused(bool paused)
 		{
+			EngineHost.paused = paused;
 			SendToAll("OnApplicationPause", paused);
 		}
 
@@ -161,6 +169,7 @@ namespace UnityEngine
 			pendingLevel = null;
 			pendingLevelOperation = null;
 			QuitRequested = false;
+			paused = false;
 			Application.levelName = "";
 			Application.logCallback = null;
 			Time.Reset();
