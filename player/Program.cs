@@ -11,6 +11,7 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		string data = Path.Combine(Path.GetTempPath(), "jigsaw-player");
+		string album = null;
 		for (int i = 0; i + 1 < args.Length; i += 2)
 		{
 			string value = args[i + 1];
@@ -32,6 +33,9 @@ public static class Program
 					EngineHost.HostMap[kv[0]] = kv[1];
 				}
 				break;
+			case "--album":
+				album = value;
+				break;
 			case "--platform":
 				EngineHost.Platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), value);
 				break;
@@ -47,6 +51,11 @@ public static class Program
 		EngineHost.RegisterScene("SceneLoad", Scenes.BuildSceneLoad);
 		EngineHost.RegisterScene("SceneMain", Scenes.BuildSceneMain);
 		EngineHost.LoadScene("SceneLoad");
+		// The photo album's answer that the game was started again with comes while SceneLoad shows.
+		if (album != null)
+		{
+			NorvitiaEtceteraAndroidEvents.albumChooserSucceededEvent(album);
+		}
 		Commands.Settle();
 
 		string line;

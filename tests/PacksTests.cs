@@ -230,6 +230,30 @@ public class PacksTests
 	}
 
 	[Fact]
+	public void AnAlbumAnswerGivenWhileTheGameStartsOpensMyPhotosWithThePhotoCropped()
+	{
+		string data = Player.Tutored();
+		string photo = Path.Combine(data, "album.jpg");
+		File.WriteAllBytes(photo, Picture(800, 500));
+		string seen = Player.Run(data, "wait 1; look", "--album " + photo);
+		Assert.Contains("panel PacksBehaviour", seen);
+		Assert.Contains("button SceneMain/TransformPanelMainPacks/GoButtonCustomPhoto", seen);
+		Assert.Contains("label \"Upgrade\"", seen);
+		Texture2D cropped = new Texture2D(1, 1);
+		cropped.LoadImage(File.ReadAllBytes(Path.Combine(data, "puzzles/custom.bin")));
+		Assert.Equal((600, 600), (cropped.width, cropped.height));
+	}
+
+	[Fact]
+	public void ManageHidesAPackAndShowsItAgain()
+	{
+		string[] looks = Player.Run(Player.LaunchedBefore(), "click GoButtonPlay; wait 2; slide GoPacksList/Scrollbar 1; tap 236 20; wait 2; tap 512 300; wait 1; look; tap 512 300; wait 1; look").Split("pieces: ");
+		Assert.Contains("label \"Hidden\" at (512, 300)", looks[0]);
+		Assert.Contains("label \"Great Nature\" at (512, 300)", looks[1]);
+		Assert.DoesNotContain("Hidden", looks[1]);
+	}
+
+	[Fact]
 	public void OnlyAMainPictureOfExactlyPuzzleSizeIsTaken()
 	{
 		Assert.True(PackDownloadManager.CheckMainTextureSize(new Texture2D(600, 600)));
