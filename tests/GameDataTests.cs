@@ -46,12 +46,13 @@ public class GameDataTests
 	{
 		TextManager english = new TextManager();
 		english.ReadFile("english");
+		string[] headers = Resources.Load<TextAsset>("text/english").text.Split("\r\n").Where(l => l.StartsWith("[")).ToArray();
 		foreach (Globals.GAME_LANGUAGE_TYPE language in System.Enum.GetValues(typeof(Globals.GAME_LANGUAGE_TYPE)))
 		{
 			Globals.GameLanguage = language;
 			TextManager table = new TextManager();
 			table.ReadFile(Globals.GetLanguageString());
-			foreach (string header in Resources.Load<TextAsset>("text/english").text.Split("\r\n").Where(l => l.StartsWith("[")))
+			foreach (string header in headers)
 			{
 				Assert.False(string.IsNullOrEmpty(table.GetText(header.Trim('[', ']'))), language + " " + header);
 			}
