@@ -21,7 +21,7 @@ public class BuyBehaviour : NorvitiaMonoBehaviour
         this.LabelWaiting.maxChars = this.LabelWaiting.text.Length;
         this.LabelWaiting.Commit();
         
-        this.TransformSpriteWaiting.localRotation = new Quaternion( 0, 0, 0, 0 );
+        this.TransformSpriteWaiting.localRotation = Quaternion.identity;
 
         this.RotatingWaiting = true;
         this.PanelWaiting.SetActive( true );

@@ -103,7 +103,7 @@ public class GameMenuBehaviour : NorvitiaPanel
 			SceneMain.Instance.ThePacksBehaviour.CurrentPackDataGroup = null;
 			SceneMain.Instance.ThePacksBehaviour.CurrentPackDataItem = null;
 		}
-		// Saves when Activate below will close the packs panel.
+		// Saves when Activate below will open the packs panel, so its in-progress list holds this game.
 		if (SceneMain.Instance.ThePacksBehaviour.PanelState == NorvitiaPanel.PANEL_STATE.HIDING)
 		{
 			Globals.TheSavegame.Save(false);

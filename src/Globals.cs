@@ -606,14 +606,14 @@ public static class Globals
 	public static bool HasBelowIos5()
 	{
 		var systemInfo = UnityEngine.SystemInfo.operatingSystem;
-		return systemInfo.Contains("iPhone OS 1") || systemInfo.Contains("iPhone OS 2") || systemInfo.Contains("iPhone OS 3") || systemInfo.Contains("iPhone OS 4");
+		return systemInfo.Contains("iPhone OS 1.") || systemInfo.Contains("iPhone OS 2.") || systemInfo.Contains("iPhone OS 3.") || systemInfo.Contains("iPhone OS 4.");
 	}
 	
 	public static bool HasBelowIos6()
 	{
 		var systemInfo = UnityEngine.SystemInfo.operatingSystem;
-		return systemInfo.Contains("iPhone OS 1") || systemInfo.Contains("iPhone OS 2") || systemInfo.Contains("iPhone OS 3") || systemInfo.Contains("iPhone OS 4") 
-			|| systemInfo.Contains("iPhone OS 5");
+		return systemInfo.Contains("iPhone OS 1.") || systemInfo.Contains("iPhone OS 2.") || systemInfo.Contains("iPhone OS 3.") || systemInfo.Contains("iPhone OS 4.") 
+			|| systemInfo.Contains("iPhone OS 5.");
 	}
 
 	public static bool HasNorvitiaFeed()

@@ -531,7 +531,8 @@ public class GoalManager
 
             // The reminder base time is clamped to 11:00 of today when the current hour is before
             // 10 or after 22. Hours 10 through 22 keep the current time.
-            System.DateTime dtAtLeast11 = DateTime.Now;
+            System.DateTime dateNow = DateTime.Now;
+            System.DateTime dtAtLeast11 = dateNow;
             if (dtAtLeast11.Hour < 10 || dtAtLeast11.Hour > 22) // keep it reasonable for user
             {
                 dtAtLeast11 = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 11, 0, 0, DateTime.Now.Kind);
@@ -539,9 +540,9 @@ public class GoalManager
 
             System.DateTime nowPlus48Hours = dtAtLeast11.AddHours(48);
 
-            // This always equals 48 hours (172800 seconds), since it is the difference between the
-            // two times above. Only the delay is passed to the scheduler.
-            TimeSpan nowDTPlus48Hoursminusnow = nowPlus48Hours.Subtract(dtAtLeast11);
+            // The delay from now, so a reminder from a night or early-morning finish comes at 11:00.
+            // Only the delay is passed to the scheduler.
+            TimeSpan nowDTPlus48Hoursminusnow = nowPlus48Hours.Subtract(dateNow);
 
             // The previous reminder is cancelled first so that only one daily reminder is pending.
             // Its ID is kept in options for the next call.

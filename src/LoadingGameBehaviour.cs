@@ -55,7 +55,7 @@ public class LoadingGameBehaviour : NorvitiaPanel
 		SceneMain.Instance.ThePuzzle.Show();
 		SceneMain.Instance.GoUiBackground.SetActive(false);
 		
-		TransformIcon.localRotation = new Quaternion(0, 0, 0, 0);
+		TransformIcon.localRotation = Quaternion.identity;
 		
 		// Reset on every show so that a cancel from an earlier load does not block this one.
 		cancelled = false;

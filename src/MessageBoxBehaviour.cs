@@ -385,8 +385,7 @@ public class MessageBoxBehaviour : MonoBehaviour
 		PlayerPrefs.Save();
 		
 		Application.OpenURL(NorvitiaNetwork.Instance.GetUrlRateReview());
-		// Hide is used instead of ProcessNextItem, so queued items wait until the next Show.
-		Hide();
+		ProcessNextItem();
 		
 		Invoke("InvokeRated", 1.0f);
 	}

@@ -81,9 +81,9 @@ public class MusicPlayer : MonoBehaviour
 		}
 		
 		PreviousSongs.Add(CurrentIndex);
-		// The history is cleared once it holds as many entries as Songs, so with 4 songs it resets
-		// after the 4th.
-		if(PreviousSongs.Count-1 >= Songs.GetUpperBound(0))
+		// The history is cleared once it holds as many entries as Songs has clips, so with 4 songs it
+		// resets after the 4th.
+		if(PreviousSongs.Count >= System.Array.FindAll(Songs, song => song != null).Length)
 		{
 			PreviousSongs = new List<int>();
 		}

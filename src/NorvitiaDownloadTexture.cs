@@ -55,10 +55,10 @@ public class NorvitiaDownloadTexture : MonoBehaviour
 				Globals.Log("Error downloading image: "+url+". Message: "+ www.error);
 			}
 			
+			www.Dispose();
 			yield break;
 		}
 		
-		// Only disposed on success; the failure path leaves through yield break before this.
 		www.Dispose();
 		_isDone = true;
 	}

@@ -304,8 +304,7 @@ public class NorvitiaSave
 	}
 	
 	/// <summary>
-	/// Only the _y key is checked, and that check goes to PlayerPrefs, not to the item lists that
-	/// SetDateTime writes.
+	/// Only the _y key is checked, in the local item list that SetDateTime writes.
 	/// </summary>
 	public DateTime GetDateTime(string key)
 	{
@@ -355,7 +354,7 @@ public class NorvitiaSave
    #region HasKey Methods
 	private bool HasKey(string key)
 	{
-		return (PlayerPrefs.HasKey(key));
+		return (Globals.TheSavegame.GetSavegameItem(key, false) != null);
 	}
 	
 	private bool HasKeyiCloud(string key)

@@ -55,7 +55,7 @@ public class PackDataItem : PackDataBase {
 	
 	/// <summary>
 	/// -1 means no save and clears all progress. Other values are read digit by digit from the left
-	/// after right-padding with zeros.
+	/// after left-padding to three digits, as GetSaveInt packs them.
 	/// </summary>
 	public void SetSaveInt(int theValue) {
 		if (theValue == -1) {
@@ -67,9 +67,8 @@ public class PackDataItem : PackDataBase {
 			return;
 		}
 
-		// Padding means short numbers shift left: 1 becomes "100000000", so only star 0 is set.
-		// Stars 1 and 2 alone save as 11 and 1, which load back with the stars shifted.
-		string value = theValue.ToString().PadRight(9, '0');
+		// Stars 1 and 2 alone save as 11 and 1, which load back as "011" and "001".
+		string value = theValue.ToString().PadLeft(3, '0');
 		try {
 			CompletedStars[2] = int.Parse(value[2].ToString()) == 1;
 			CompletedStars[1] = int.Parse(value[1].ToString()) == 1;

@@ -226,6 +226,7 @@ public class PackDownloadManager : MonoBehaviour
 		{
 			if(currentItem != null)
 			{
+				AssetBundleManager.UnloadAssetBundle(currentItem.url);
 				currentItem.wwwDownload = null;
 				currentItem = null;
 			}

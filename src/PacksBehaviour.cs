@@ -695,8 +695,9 @@ public class PacksBehaviour : NorvitiaPanel {
 			else
 			{
                 // Moves this group's ID to the end of the pipe-separated most-recently-opened
-                // list. The trailing "|" keeps an ID such as "summer" from matching "summer2|".
-                Globals.TheOptions.LastOpenedPacks = Globals.TheOptions.LastOpenedPacks.Replace(CurrentPackDataGroup.ID + "|", string.Empty);
+                // list. The "|" on both sides keeps an ID such as "animals" from matching
+                // "babyanimals|".
+                Globals.TheOptions.LastOpenedPacks = ("|" + Globals.TheOptions.LastOpenedPacks).Replace("|" + CurrentPackDataGroup.ID + "|", "|").Substring(1);
                 Globals.TheOptions.LastOpenedPacks = Globals.TheOptions.LastOpenedPacks + CurrentPackDataGroup.ID + "|";
                 string[] lastOpenedGroups = Globals.TheOptions.LastOpenedPacks.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
                 // GetUpperBound is the count minus one, so trimming starts at 22 entries. For
@@ -706,7 +707,7 @@ public class PacksBehaviour : NorvitiaPanel {
                 {
                     for (int l = 0; l < countOpenedGroups - 20; l++)
                     {
-                        Globals.TheOptions.LastOpenedPacks = Globals.TheOptions.LastOpenedPacks.Replace(lastOpenedGroups[l] + "|", string.Empty);
+                        Globals.TheOptions.LastOpenedPacks = ("|" + Globals.TheOptions.LastOpenedPacks).Replace("|" + lastOpenedGroups[l] + "|", "|").Substring(1);
                         // Only unbought shop packs have their cached preview files deleted. Files
                         // are numbered from 1 with three digits, so child 0 maps to
                         // "-001-preview.jpg".

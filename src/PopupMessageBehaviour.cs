@@ -75,7 +75,7 @@ public class PopupMessageBehaviour : NorvitiaMonoBehaviour {
 				LabelMessage.Commit();
 				
 				SpriteIcon.SetSprite(newItem.Icon);
-				TransformIcon.localRotation = new Quaternion(0, 0, 0, 0);
+				TransformIcon.localRotation = Quaternion.identity;
 				rotateIcon = newItem.RotateIcon;
 				
 				Vector3 showPosition = new Vector3(0, 0, SceneMain.Instance.TransformPanelPopupMessage.localPosition.z);

@@ -2759,9 +2759,9 @@ public class Puzzle : NorvitiaMonoBehaviour
                     //Size the collider to the piece, with some extra space.
                     float sizeX = currentPieceSprite.totalMaxX - currentPieceSprite.totalMinX;
                     float sizeY = currentPieceSprite.totalMaxY - currentPieceSprite.totalMinY;
-                    // The collider gets 30% extra width, at most PIECE_COLLIDER_EXTRA_MAX units.
+                    // The collider gets 30% extra width and height, at most PIECE_COLLIDER_EXTRA_MAX units each.
                     float addX = Mathf.Clamp(sizeX * PIECE_COLLIDER_EXTRA, 0f, PIECE_COLLIDER_EXTRA_MAX);
-                    float addY = Mathf.Clamp(sizeY * PIECE_COLLIDER_EXTRA, -PIECE_COLLIDER_EXTRA_MAX, 0f);
+                    float addY = Mathf.Clamp(sizeY * PIECE_COLLIDER_EXTRA, 0f, PIECE_COLLIDER_EXTRA_MAX);
                     ppiece.TheCollider.size = new Vector3(sizeX + addX, sizeY + addY, ppiece.TheCollider.size.z);
                     ppiece.TheCollider.center = new Vector3(currentPieceSprite.totalMinX + sizeX / 2f, currentPieceSprite.totalMinY + sizeY / 2f, 0f);
                 }

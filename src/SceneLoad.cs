@@ -209,6 +209,7 @@ public class SceneLoad : MonoBehaviour
 
     private void NextLogo()
     {
+        if (currentLogo != null) Destroy(currentLogo);
         if(logoList.Count == 0 || logoIndex >= logoList.Count)
         {
             fadeTimer = null;
@@ -219,8 +220,8 @@ public class SceneLoad : MonoBehaviour
         else
         {
             LogoPart part = logoList[logoIndex];
-            WWW www = new WWW("file:///" + part.imageFile);
-            currentLogo = www.texture;
+            currentLogo = new Texture2D(2, 2);
+            currentLogo.LoadImage(File.ReadAllBytes(part.imageFile));
 			fadeTimer = new kTimer();
 			fadeTimer.Start(new float[] { FADE_PHASE_1, FADE_PHASE_2, FADE_PHASE_3 });			
             logoIndex++;

@@ -361,17 +361,18 @@ public class SceneMain : MonoBehaviour
     {
         Prime31.EtceteraAndroid.checkForNotifications();
 
-        DateTime timeNow = DateTime.Now;
-        // Outside the 10 to 22 hour window, the base time moves to 11:00 today. The offsets below
-        // are whole days, so they stay 7, 10 and 14 days no matter what the base time is.
+        DateTime dateNow = DateTime.Now;
+        DateTime timeNow = dateNow;
+        // Outside the 10 to 22 hour window, the base time moves to 11:00 today. The delays below are
+        // counted from now, so reminders from a night launch come at 11:00.
         if (timeNow.Hour < 10 || timeNow.Hour > 22)
         {
             timeNow = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 11, 0, 0, DateTime.Now.Kind);
         }
 
-        TimeSpan diffTimeWeekly = timeNow.AddDays(7).Subtract(timeNow);
-        TimeSpan diffTimeWeekly10 = timeNow.AddDays(10).Subtract(timeNow);
-        TimeSpan diffTimeWeekly14 = timeNow.AddDays(14).Subtract(timeNow);
+        TimeSpan diffTimeWeekly = timeNow.AddDays(7).Subtract(dateNow);
+        TimeSpan diffTimeWeekly10 = timeNow.AddDays(10).Subtract(dateNow);
+        TimeSpan diffTimeWeekly14 = timeNow.AddDays(14).Subtract(dateNow);
 
         if (Globals.TheOptions.AndroidWeeklyNotificationId != -1)
         {

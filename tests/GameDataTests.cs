@@ -17,6 +17,9 @@ public class GameDataTests
 		Savegame written = new Savegame();
 		written.AddSavegameItem(new SavegameItem("s.o.Language", "Norsk æøå\n\"quoted\""), false);
 		written.AddSavegameItem(new SavegameItem("s.o.Count", 42), false);
+		System.DateTime date = new System.DateTime(2026, 12, 13, 21, 5, 7, 250);
+		Globals.TheSavegame = written;
+		written.save.SetDateTime("s.o.Date", date);
 		written.SaveItems(false);
 		PlayerPrefs.Save();
 		Assert.DoesNotContain("Language", File.ReadAllText(Directory.GetFiles(EngineHost.PersistentDataPath)[0]));
@@ -26,6 +29,9 @@ public class GameDataTests
 		read.LoadItems(false);
 		Assert.Equal("Norsk æøå\n\"quoted\"", read.GetSavegameItem("s.o.Language", false).Value);
 		Assert.Equal(42L, System.Convert.ToInt64(read.GetSavegameItem("s.o.Count", false).Value));
+		Globals.TheSavegame = read;
+		Assert.Equal(date, read.save.GetDateTime("s.o.Date"));
+		Assert.Equal(date, read.save.GetDateTime("s.o.Date", System.DateTime.MinValue));
 	}
 
 	[Fact]
