@@ -537,11 +537,11 @@ public class PacksBehaviour : NorvitiaPanel {
 
     public void UpdateDailyItem()
     {
-        string todaysItemInt = GetTodaysDailyItemString();
+        string todaysDailyString = GetTodaysDailyItemString();
         if (DailyPackDataItem != null)
         {
             DailyPackDataItem.Parent = DailyPackDataGroup;
-            DailyPackDataItem.ID = todaysItemInt;
+            DailyPackDataItem.ID = todaysDailyString;
             DailyPackDataItem.Load(false);
         }
     }
@@ -850,20 +850,20 @@ public class PacksBehaviour : NorvitiaPanel {
 
         int added = 0;
 
-        int max = 0;
+        int numFeatured = 0;
         // Only the first MAX_FEATURES (6) featured packs are spawned; the rest are counted but
         // skipped.
         foreach (PackDataGroup pdg in ListFeaturedPackData)
         {
-            if (max < MAX_FEATURES)
+            if (numFeatured < MAX_FEATURES)
             {
                 AddFeaturedGroup(script, pdg, pool, ref added);
             }
-            max++;
+            numFeatured++;
         }
         // Each featured cell takes twice the group width, so 6 cells give 6 * 660 = 3960 units.
         script.ScrollableArea.ContentLength = PACK_FEATURED_GROUP_WIDTH * 2 * added;
-        script.ScrollableArea.VisibleAreaLength = SceneMain.Instance.tk2dCameraGame.ScreenExtents.width - 180f;
+        script.ScrollableArea.VisibleAreaLength = SceneMain.Instance.tk2dCameraGame.ScreenExtents.width - SceneMain.BAR_MENU_WIDTH;
         script.ScrollableArea.SortChildrenList();
         ScrollableAreaFeatured = script.ScrollableArea;
         if (script.ScrollableArea.SortedChildren.Count >= 1)
@@ -1041,10 +1041,10 @@ public class PacksBehaviour : NorvitiaPanel {
 		script.LabelHeader.maxChars = text.Length;
 		script.LabelHeader.Commit();
 
-		string sa = string.Empty;
+		string progressText = string.Empty;
 		if (pdg != null)
 		{
-			int answer = 0;
+			int progress = 0;
 			for (int i = 0; i < pdg.ListChildren.Count; i++)
 			{
 				if (pdg.ListChildren[i] != null)
@@ -1053,23 +1053,22 @@ public class PacksBehaviour : NorvitiaPanel {
 					if (item != null)
 					{
 						if (item.CompletedStars[0])
-							answer++;
+							progress++;
 						if (item.CompletedStars[1])
-							answer++;
+							progress++;
 						if (item.CompletedStars[2])
-							answer++;
+							progress++;
 					}
 				}
 			}
-			// The star ratio is scaled by PACK_GROUP_HEADER_HEIGHT, whose value 100 turns it into
-			// a percentage. For example, 18 stars across 12 items gives 18 / 36 * 100 = 50. A
-			// result below 1 leaves the progress label empty.
-			answer = (int)((float)answer / (float)(pdg.ListChildren.Count * 3) * PACK_GROUP_HEADER_HEIGHT);
-			if (answer >= 1)
-				sa = answer.ToString() + "%";
+			// The star ratio is scaled by 100 into a percentage. For example, 18 stars across 12
+			// items gives 18 / 36 * 100 = 50. A result below 1 leaves the progress label empty.
+			progress = (int)((float)progress / (float)(pdg.ListChildren.Count * 3) * 100f);
+			if (progress >= 1)
+				progressText = progress.ToString() + "%";
 		}
-		script.LabelProgress.text = sa;
-		script.LabelProgress.maxChars = sa.Length;
+		script.LabelProgress.text = progressText;
+		script.LabelProgress.maxChars = progressText.Length;
 		script.LabelProgress.Commit();
 
 		NumItems++;
@@ -1330,10 +1329,10 @@ public class PacksBehaviour : NorvitiaPanel {
         {
             // The opened list starts at the top. The old scroll value is then kept so returning to
             // this list can restore it.
-            float bk = Scrollbar.Value;
+            float savedScrollPosition = Scrollbar.Value;
             lastScrollPosition = 0;
             ShowList(pb.ThePackDataBase as PackDataGroup);
-            lastScrollPosition = bk;
+            lastScrollPosition = savedScrollPosition;
         }
 		else if (pb is PackGroup)
 		{
@@ -1348,10 +1347,10 @@ public class PacksBehaviour : NorvitiaPanel {
             }
             else
             {
-                float bk = Scrollbar.Value;
+                float savedScrollPosition = Scrollbar.Value;
                 lastScrollPosition = 0;
                 ShowList(pdg);
-                lastScrollPosition = bk;
+                lastScrollPosition = savedScrollPosition;
             }
 		}
 	}
@@ -1363,7 +1362,7 @@ public class PacksBehaviour : NorvitiaPanel {
 		// The scroll value is stored as an int scaled by 100, which keeps two decimals. For
 		// example, 0.437 is stored as 43, and ButtonMenuBack later restores it as 0.43. The value
 		// -1 means "nothing stored".
-		previousScrollbarPosition = (int)(Scrollbar.Value * PACK_GROUP_HEADER_HEIGHT);
+		previousScrollbarPosition = (int)(Scrollbar.Value * 100f);
 		
 		// Puzzles in progress skip the options screen and start loading right away.
 		if (CurrentPackDataGroup != null && CurrentPackDataGroup.GroupType == PackDataGroup.GROUP_TYPE.PROGRESS)
@@ -1582,15 +1581,15 @@ public class PacksBehaviour : NorvitiaPanel {
 			}
 			else
 			{
-				TextAsset aa = Resources.Load(shadow, typeof(TextAsset)) as TextAsset;
-				if (aa != null)
+				TextAsset shadowAsset = Resources.Load(shadow, typeof(TextAsset)) as TextAsset;
+				if (shadowAsset != null)
 				{
 					// A 1x1 placeholder is resized by LoadImage to the decoded image. Apply with
 					// makeNoLongerReadable set to true drops the CPU-side pixel copy.
 					loadedTexture = new Texture2D(1, 1, TextureFormat.RGB24, false);
-					loadedTexture.LoadImage(aa.bytes);
+					loadedTexture.LoadImage(shadowAsset.bytes);
                     loadedTexture.Apply(false, true);
-					aa = null;
+					shadowAsset = null;
 				}
                 // Low-memory devices do not keep a shadow cache, so each size change decodes the
                 // image again. In return, unused assets are released right after.
@@ -1830,7 +1829,7 @@ public class PacksBehaviour : NorvitiaPanel {
 		{
 			// The int is divided by a float constant, so the result is a fractional scroll value,
 			// not an integer division.
-			Scrollbar.Value = previousScrollbarPosition / PACK_GROUP_HEADER_HEIGHT;
+			Scrollbar.Value = previousScrollbarPosition / 100f;
 			previousScrollbarPosition = -1;
 		}
 	}
@@ -1857,7 +1856,7 @@ public class PacksBehaviour : NorvitiaPanel {
         for (int px = 0; px < rpixels.Length; px++)
         {
             rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth),
-                incY * ((float)Mathf.Floor(px / targetWidth)));
+                incY * Mathf.Floor(px / targetWidth));
         }
         result.SetPixels(rpixels);
         result.Apply();
@@ -1980,11 +1979,11 @@ public class PacksBehaviour : NorvitiaPanel {
         currentSizeIndex = (int)(ScrollBarSize.Value * ((Globals.IsTablet() ? PUZZLE_SIZE : PUZZLE_SIZE_PHONE).Length));
         return currentSizeIndex;
 	}
-	public void SetPuzzleSizeIndex(int index)
+	public void SetPuzzleSizeIndex(int puzzleSize)
 	{
         // The argument is looked up as a size value, and its position in the table becomes the
         // index. A value that is not in the table yields -1.
-        currentSizeIndex = FindItemInInts(Globals.IsTablet() ? PUZZLE_SIZE : PUZZLE_SIZE_PHONE, index);
+        currentSizeIndex = FindItemInInts(Globals.IsTablet() ? PUZZLE_SIZE : PUZZLE_SIZE_PHONE, puzzleSize);
     }
 
 	public bool CheckLoadTexturePosition(Vector3 pos)
@@ -2239,7 +2238,7 @@ public class PacksBehaviour : NorvitiaPanel {
         ListShopPackData.Add(new PackDataGroup("france", "fr", 15, "$2.99", 36, false));
         ListShopPackData.Add(new PackDataGroup("germany", "ge", 14, "$2.99", 36, false));
         ListShopPackData.Add(new PackDataGroup("castles", "cs", 13, "$2.99", 36, false));
-        ListShopPackData.Add(new PackDataGroup("england", "el", NUM_RATE, "$2.99", 36, false));
+        ListShopPackData.Add(new PackDataGroup("england", "el", 12, "$2.99", 36, false));
         ListShopPackData.Add(new PackDataGroup("canada", "cn", 11, "$2.99", 36, false));
         ListShopPackData.Add(new PackDataGroup("australia", "aa", 10, "$2.99", 36, false));
         ListShopPackData.Add(new PackDataGroup("italy", "it", 9, "$2.99", 36, false));
@@ -2545,20 +2544,20 @@ public class PacksBehaviour : NorvitiaPanel {
     }
     void UpdateNewIcon()
     {
-        int numIz = 0;
+        int numNew = 0;
         for (int i = 0; i < ListShopPackData.Count; i++)
         {
             if (ListShopPackData[i] != null)
             {
                 // The menu badge counts new shop packs, excluding hidden ones.
                 if (ListShopPackData[i].IsNew && ListShopPackData[i].MarkGroup != "hidden")
-                    numIz++;
+                    numNew++;
             }
         }
-        if (numIz >= 1)
+        if (numNew >= 1)
         {
             GoMenuNewIcon.SetActive(true);
-            LabelMenuNewIcon.text = numIz.ToString();
+            LabelMenuNewIcon.text = numNew.ToString();
             LabelMenuNewIcon.maxChars = LabelMenuNewIcon.text.Length;
             LabelMenuNewIcon.Commit();
         }
@@ -2573,9 +2572,8 @@ public class PacksBehaviour : NorvitiaPanel {
 	{
         if (rotateWaiting && TransformWaiting != null)
 		{
-            // Spins the waiting icon using PACK_PREMIUM_GROUP_HEADER_HEIGHT, whose value 360 gives
-            // one full turn per second.
-            TransformWaiting.Rotate(-Vector3.forward * PACK_PREMIUM_GROUP_HEADER_HEIGHT * Time.deltaTime);
+            // Spins the waiting icon one full turn per second.
+            TransformWaiting.Rotate(-Vector3.forward * 360f * Time.deltaTime);
 		}
 	}
 
