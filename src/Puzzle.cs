@@ -509,13 +509,13 @@ public class Puzzle : NorvitiaMonoBehaviour
                             // The fifth field packs six single digits, in the order lock,
                             // rotation, bottom, left, right, top. Each digit is read by its
                             // position, so every value must stay between 0 and 9.
-                            string text = attributes[4];
-                            pp.IsLocked = (Globals.TryParseInt(text[0].ToString(), 0) == 1);
-                            pp.Rotation = Globals.TryParseInt(text[1].ToString(), 0);
-                            pp.SideBottom = (PuzzlePiece.SIDE_TYPE)Globals.TryParseInt(text[2].ToString(), 0);
-                            pp.SideLeft = (PuzzlePiece.SIDE_TYPE)Globals.TryParseInt(text[3].ToString(), 0);
-                            pp.SideRight = (PuzzlePiece.SIDE_TYPE)Globals.TryParseInt(text[4].ToString(), 0);
-                            pp.SideTop = (PuzzlePiece.SIDE_TYPE)Globals.TryParseInt(text[5].ToString(), 0);
+                            string packedFlags = attributes[4];
+                            pp.IsLocked = (Globals.TryParseInt(packedFlags[0].ToString(), 0) == 1);
+                            pp.Rotation = Globals.TryParseInt(packedFlags[1].ToString(), 0);
+                            pp.SideBottom = (PuzzlePiece.SIDE_TYPE)Globals.TryParseInt(packedFlags[2].ToString(), 0);
+                            pp.SideLeft = (PuzzlePiece.SIDE_TYPE)Globals.TryParseInt(packedFlags[3].ToString(), 0);
+                            pp.SideRight = (PuzzlePiece.SIDE_TYPE)Globals.TryParseInt(packedFlags[4].ToString(), 0);
+                            pp.SideTop = (PuzzlePiece.SIDE_TYPE)Globals.TryParseInt(packedFlags[5].ToString(), 0);
                             float ppz = Globals.TryParseInt(attributes[2], 0);
                             // This reverses Save. A stored 50 gives trueZ = -0.00005, and the
                             // piece goes back to Z_START + trueZ = -1.00005.
@@ -538,7 +538,7 @@ public class Puzzle : NorvitiaMonoBehaviour
                             }
 
                             pp.trans.localEulerAngles = new Vector3(0, 0, Globals.TryParseFloat(attributes[3], 0));
-                            pp.trans.localPosition = new Vector3((int)Globals.TryParseInt(attributes[0], 0), (int)Globals.TryParseInt(attributes[1], 0), ppz);
+                            pp.trans.localPosition = new Vector3(Globals.TryParseInt(attributes[0], 0), Globals.TryParseInt(attributes[1], 0), ppz);
 
                             if (pp.IsLocked)
                             {
@@ -985,7 +985,7 @@ public class Puzzle : NorvitiaMonoBehaviour
                 {
                     // This converts screen pixels to camera units, so the board follows the finger
                     // one to one.
-                    float distScale = SceneMain.Instance.tk2dCameraGame.ScreenExtents.height / (float)SceneMain.Instance.CameraGame.pixelHeight;
+                    float distScale = SceneMain.Instance.tk2dCameraGame.ScreenExtents.height / SceneMain.Instance.CameraGame.pixelHeight;
                     trans.localPosition += new Vector3(deltaMove.x * distScale, deltaMove.y * distScale, 0);
                     ClampPuzzlePosition();
                 }
@@ -1001,7 +1001,7 @@ public class Puzzle : NorvitiaMonoBehaviour
     {
         StartedTime = true;
         // The zoom factor is divided out, so a piece moves under the finger at any zoom level.
-        float distScale = SceneMain.Instance.tk2dCameraGame.ScreenExtents.height / (float)SceneMain.Instance.CameraGame.pixelHeight * (1f / trans.localScale.x);
+        float distScale = SceneMain.Instance.tk2dCameraGame.ScreenExtents.height / SceneMain.Instance.CameraGame.pixelHeight * (1f / trans.localScale.x);
         Rect rArea = pd.GetExtentsArea();
         Vector2 fDeltaMove = deltaMove;
         PuzzlePiece tpp = null;
@@ -1165,7 +1165,7 @@ public class Puzzle : NorvitiaMonoBehaviour
         if (Globals.IsWeb())
         {
             // On the web build the finished board shifts left by 22 more units.
-            position.x -= DISTANCE_CONNECTION;
+            position.x -= 22f;
         }
 
 		TweenFinishedFade = Go.to(TransformPieces, FINISHED_FADE_TIME, new GoTweenConfig()
@@ -1198,7 +1198,7 @@ public class Puzzle : NorvitiaMonoBehaviour
             {
                 ArrayPieces[i, j].TweenFade = new TweenSequence(ArrayPieces[i, j].SpritePiece, ArrayPieces[i, j].TweenCompletedFade);
                 // Each piece fades to invisible over one second.
-                ArrayPieces[i, j].TweenFade.Add(1f, new GoTweenConfig().colorProp("color", Globals.COLOR_INVISIBLE, false).setEaseType(GoEaseType.QuadIn));
+                ArrayPieces[i, j].TweenFade.Add(FINISHED_FADE_TIME, new GoTweenConfig().colorProp("color", Globals.COLOR_INVISIBLE, false).setEaseType(GoEaseType.QuadIn));
                 ArrayPieces[i, j].TweenFade.Play();
             }
         }
@@ -1225,7 +1225,7 @@ public class Puzzle : NorvitiaMonoBehaviour
                     }
                     // This builds a number from the group code times 10000 plus the item index. If
                     // anything fails, -1 is sent.
-                    puzzleInt = ((int)Intworks.BigInt.Base36.Decode(pdGroup.CodeID) * 10000) + (int)itemIndex;
+                    puzzleInt = ((int)Intworks.BigInt.Base36.Decode(pdGroup.CodeID) * 10000) + itemIndex;
                 }
             }
             catch (Exception)
@@ -1235,7 +1235,7 @@ public class Puzzle : NorvitiaMonoBehaviour
             SceneMain.Instance.UnityAnalyticsLogEventWithParameters("Completed Puzzle 2", new Dictionary<string, object>
             {
                 { "PuzzleInt", puzzleInt }
-              , { "Time", ((int)PuzzleTime / MAX_SAVES * MAX_SAVES) + MAX_SAVES }
+              , { "Time", ((int)PuzzleTime / 30 * 30) + 30 }
               , { "Size", "Size " + puzzleWidth.ToString() }
               , { "PieceSet", "Set " + Globals.TheOptions.PieceSet.ToString() }
               , { "Rotation", this.rotationEnabled.ToString() }
@@ -1297,11 +1297,11 @@ public class Puzzle : NorvitiaMonoBehaviour
         // Small puzzles get a more forgiving snap distance, never less than the base value.
         // Example: width 4 gives 5 / 4 = 1.25, so 27.5 units. Width 10 is raised to 1, so 22
         // units.
-        var k = 5f / this.puzzleWidth;
-        if (k < 1f)
-            k = 1f;
+        var factor = 5f / this.puzzleWidth;
+        if (factor < 1f)
+            factor = 1f;
 
-        return k * DISTANCE_CONNECTION;
+        return factor * DISTANCE_CONNECTION;
     }
     /// <summary>
     /// Checks to see if this puzzle matches with any adjacent puzzle pieces.
@@ -1317,7 +1317,7 @@ public class Puzzle : NorvitiaMonoBehaviour
 
         bool performedAnyConnection = false;
 
-        List<PuzzlePiece> pp = null;
+        List<PuzzlePiece> pieces = null;
 
         ConnectionsItem ci = FindConnectionsItem(puzzlePiece);
         Vector3 comparePositions = puzzlePiece.trans.localPosition.GetVector3CustomZ(0) - puzzlePiece.OriginalPosition.GetVector3CustomZ(0);
@@ -1334,12 +1334,12 @@ public class Puzzle : NorvitiaMonoBehaviour
             // it locks. Locked pieces therefore never join free groups again.
             DeleteConnectionsItem(ci);
 
-            pp = ci.ListPieces;
+            pieces = ci.ListPieces;
             // Sorting by name ("XXxYY") gives a fixed order for the depth steps that follow.
-            pp.Sort((x, y) => x.name.CompareTo(y.name));
-            for (int i = 0; i < pp.Count; i++)
+            pieces.Sort((x, y) => x.name.CompareTo(y.name));
+            for (int i = 0; i < pieces.Count; i++)
             {
-                PuzzlePiece p = pp[i];
+                PuzzlePiece p = pieces[i];
                 if (p != null)
                 {
                     RotationItem tRotationItem = FindRotationItem(p);
@@ -1386,10 +1386,10 @@ public class Puzzle : NorvitiaMonoBehaviour
             // Every member of the dropped piece's group is tested against its four grid
             // neighbours. A drop therefore connects the whole group, not just the piece under the
             // finger.
-            pp = ci.ListPieces;
-            for (int i = 0; i < pp.Count; i++)
+            pieces = ci.ListPieces;
+            for (int i = 0; i < pieces.Count; i++)
             {
-                PuzzlePiece p = pp[i];                
+                PuzzlePiece p = pieces[i];                
                 if (p != null)
                 {
                     ConnectionsItem ciTo = FindConnectionsItem(p);
@@ -1416,15 +1416,15 @@ public class Puzzle : NorvitiaMonoBehaviour
 
             if (performedAnyConnection)
             {   
-                for (int i = 0; i < pp.Count; i++)
+                for (int i = 0; i < pieces.Count; i++)
                 {
-                    PuzzlePiece p = pp[i];                    
+                    PuzzlePiece p = pieces[i];                    
                     ResetTweenMatch(p);
                 }
 
                 // The last piece in the group is the anchor: it stays where it is, and the others
                 // are placed around it at their solved offsets.
-                MovePiecesIntoPlace(pp[pp.Count - 1], pp);
+                MovePiecesIntoPlace(pieces[pieces.Count - 1], pieces);
 
                 ConnectionsItem ciCheck = FindConnectionsItem(puzzlePiece);
                 // Once the connected group holds every edge piece, the edge-only view is turned
@@ -1443,10 +1443,10 @@ public class Puzzle : NorvitiaMonoBehaviour
                 SceneMain.Instance.TheTutorial.FinishedTutorialPuzzle();
             }
 
-            pp = ci.ListPieces;
+            pieces = ci.ListPieces;
             // The puzzle is finished when one free group holds every piece, or when no piece is
             // left unlocked.
-            if (pp.Count == puzzleWidth * puzzleHeight)
+            if (pieces.Count == puzzleWidth * puzzleHeight)
             {
                 FinishedPuzzle();
             }
@@ -1458,32 +1458,32 @@ public class Puzzle : NorvitiaMonoBehaviour
                 }
             }
 
-            CalculateProgress(pp.Count);
+            CalculateProgress(pieces.Count);
 
             if (PuzzleState == PUZZLE_STATE.PLAYING)
             {
                 CheckNotFindingPieces();
             }
-            CacheFullscreenAd(pp.Count);
+            CacheFullscreenAd(pieces.Count);
 
             // The pulse scales up to 103% and back, over 0.25 s each way. It is skipped once the
             // puzzle completes, because the fade-out tween takes over the pieces then.
             if (PuzzleState != PUZZLE_STATE.COMPLETED)
             {
                 //Tween Match.
-                for (int i = 0; i < pp.Count; i++)
+                for (int i = 0; i < pieces.Count; i++)
                 {
-                    TweenSequence matchT = new TweenSequence(pp[i].trans, pp[i].TweenCompletedMatch);
+                    TweenSequence matchT = new TweenSequence(pieces[i].trans, pieces[i].TweenCompletedMatch);
                     matchT.Add(PIECE_SCALE_TIME, new GoTweenConfig()
-                        .scale(pp[i].trans.localScale * 1.03f, false)
+                        .scale(pieces[i].trans.localScale * 1.03f, false)
                         .setEaseType(GoEaseType.SineInOut)
                         );
                     matchT.Add(PIECE_SCALE_TIME, new GoTweenConfig()
-                        .scale(pp[i].trans.localScale, false)
+                        .scale(pieces[i].trans.localScale, false)
                         .setEaseType(GoEaseType.SineInOut)
                         );
                     matchT.Play();
-                    pp[i].TweenMatch = matchT;
+                    pieces[i].TweenMatch = matchT;
                 }
             }
             
@@ -1754,7 +1754,7 @@ public class Puzzle : NorvitiaMonoBehaviour
     {
         RaycastHit hit;
         //Layer 8 is the GUI layer.
-        if (Physics.Raycast(position, Vector3.forward, out hit, Mathf.Infinity, (1 << 8)))
+        if (Physics.Raycast(position, Vector3.forward, out hit, Mathf.Infinity, (1 << Globals.UNITY_LAYER_GUI)))
         {
             if (excludeGameGui)
             {
@@ -1797,10 +1797,10 @@ public class Puzzle : NorvitiaMonoBehaviour
             return false;
         }
 
-        RaycastHit[] hit = Physics.RaycastAll(position, Vector3.forward);
-        if (hit != null && hit.Length != 0)
+        RaycastHit[] hits = Physics.RaycastAll(position, Vector3.forward);
+        if (hits != null && hits.Length != 0)
         {
-            PuzzlePiece pp = GetBestPieceHitCollider(ref hit);
+            PuzzlePiece pp = GetBestPieceHitCollider(ref hits);
             if (pp != null && !pp.IsRotating && !pp.IsLocked)
             {
                 //Connected pieces need to be on top as well.
@@ -1841,10 +1841,10 @@ public class Puzzle : NorvitiaMonoBehaviour
             return;
         }
 
-        RaycastHit[] hit = Physics.RaycastAll(position, Vector3.forward);
-        if (hit != null && hit.Length != 0)
+        RaycastHit[] hits = Physics.RaycastAll(position, Vector3.forward);
+        if (hits != null && hits.Length != 0)
         {
-            PuzzlePiece pp = GetBestPieceHitCollider(ref hit);
+            PuzzlePiece pp = GetBestPieceHitCollider(ref hits);
             if (pp != null && !pp.IsRotating && !pp.IsLocked)
             {
                 //If rotation is enabled, handle rotation logic here.
@@ -2177,7 +2177,7 @@ public class Puzzle : NorvitiaMonoBehaviour
                     // The rest of the angle is turned around the same pivot, so position and angle
                     // both end exact.
                     tRotationItem.TheTransform.RotateAround(tRotationItem.AroundPoint, tRotationItem.TheTransform.forward, tRotationItem.TargetAngle - tRotationItem.TheTransform.localEulerAngles.z);
-                    tRotationItem.TheTransform.localEulerAngles = new Vector3(0f, 0f, (float)tRotationItem.TargetAngle);
+                    tRotationItem.TheTransform.localEulerAngles = new Vector3(0f, 0f, tRotationItem.TargetAngle);
                     tRotationItem.Piece.IsRotating = false;
                     workDone.Add(tRotationItem);
 
@@ -2266,7 +2266,7 @@ public class Puzzle : NorvitiaMonoBehaviour
         {
             if (this.isTouchDown)
             {
-                Drag(Input.mousePosition, (Vector2)(Input.mousePosition - previousTouchPos), 100, GestureRecognitionState.InProgress);
+                Drag(Input.mousePosition, Input.mousePosition - previousTouchPos, 100, GestureRecognitionState.InProgress);
                 previousTouchPos = Input.mousePosition;
             }
             else
@@ -2278,7 +2278,7 @@ public class Puzzle : NorvitiaMonoBehaviour
 
                 // The delta is zero on the first frame, because previousTouchPos was just set to
                 // the mouse position.
-                Drag(Input.mousePosition, (Vector2)(Input.mousePosition - previousTouchPos), 100, GestureRecognitionState.Started);
+                Drag(Input.mousePosition, Input.mousePosition - previousTouchPos, 100, GestureRecognitionState.Started);
             }
         }
         else
@@ -2286,11 +2286,11 @@ public class Puzzle : NorvitiaMonoBehaviour
             if (this.isTouchDown)
             {
                 //Behavior similar to finish dragging.
-                Drag(Input.mousePosition, (Vector2)(Input.mousePosition - previousTouchPos), 100, GestureRecognitionState.Ended);
+                Drag(Input.mousePosition, Input.mousePosition - previousTouchPos, 100, GestureRecognitionState.Ended);
 
                 // The distance from the press point, not from the last frame, decides whether the
                 // release was a tap.
-                Vector2 deltaMove = (Vector2)(startTouchPos - Input.mousePosition);
+                Vector2 deltaMove = startTouchPos - Input.mousePosition;
 
                 //Convert biggest value in delta move to centimeters
                 float distance = Mathf.Max(Mathf.Abs(deltaMove.x), Mathf.Abs(deltaMove.y));
