@@ -102,9 +102,9 @@ public static class Globals
 	/// <summary>
 	/// Prefixes each message with seconds since startup, so entries can be ordered by time.
 	/// </summary>
-	public static void Log(object obj) 
+	public static void Log(object message) 
 	{
-		Debug.Log(Time.time + " - " + obj);
+		Debug.Log(Time.time + " - " + message);
 	}
 	
 	/// <summary>
@@ -368,30 +368,30 @@ public static class Globals
 	{
 		if (IsPcBuild())
 		{
-			var tap = TextManager.GetText("Tap", string.Empty);
+			var touchWord = TextManager.GetText("Tap", string.Empty);
 			var click = TextManager.GetText("Click", string.Empty);
 			// Skipped when the source word has no translation, so an empty search text is never
 			// passed to ReplaceOnAll.
-			if (!string.IsNullOrEmpty(tap))
+			if (!string.IsNullOrEmpty(touchWord))
 			{
-				TextManager.ReplaceOnAll(tap, click);
-				TextManager.ReplaceOnAll(tap.ToLower(), click.ToLower());
+				TextManager.ReplaceOnAll(touchWord, click);
+				TextManager.ReplaceOnAll(touchWord.ToLower(), click.ToLower());
 			}
 			
-			tap = TextManager.GetText("Pinch", string.Empty);
+			touchWord = TextManager.GetText("Pinch", string.Empty);
 			var mousewheel = TextManager.GetText("MouseWheel", string.Empty);
-			if (!string.IsNullOrEmpty(tap))
+			if (!string.IsNullOrEmpty(touchWord))
 			{
-				TextManager.ReplaceOnAll(tap, mousewheel);
-				TextManager.ReplaceOnAll(tap.ToLower(), mousewheel.ToLower());
+				TextManager.ReplaceOnAll(touchWord, mousewheel);
+				TextManager.ReplaceOnAll(touchWord.ToLower(), mousewheel.ToLower());
 			}
 			
-			tap = TextManager.GetText("Swipe", string.Empty);
+			touchWord = TextManager.GetText("Swipe", string.Empty);
 			var drag = TextManager.GetText("Drag", string.Empty);
-			if (!string.IsNullOrEmpty(tap))
+			if (!string.IsNullOrEmpty(touchWord))
 			{
-				TextManager.ReplaceOnAll(tap, drag);
-				TextManager.ReplaceOnAll(tap.ToLower(), drag.ToLower());
+				TextManager.ReplaceOnAll(touchWord, drag);
+				TextManager.ReplaceOnAll(touchWord.ToLower(), drag.ToLower());
 			}
 		}
 	}
@@ -404,26 +404,26 @@ public static class Globals
 	/// </summary>
 	public static string GetAssetBundleUrl(string key, string forcePlatform = "")
 	{
-		string platformResolution = string.Empty;
+		string platformFolder = string.Empty;
 		
 		switch (NorvitiaPlatform.platformType)
 		{
 			case NorvitiaPlatform.PlatformType.iOS:		
-				platformResolution = "assetbundles/ios/";				
+				platformFolder = "assetbundles/ios/";				
 				break;
 			
 			case NorvitiaPlatform.PlatformType.GooglePlay:
 			case NorvitiaPlatform.PlatformType.Amazon:
 			case NorvitiaPlatform.PlatformType.Nook:
 			case NorvitiaPlatform.PlatformType.Samsung:
-				platformResolution = "assetbundles/android/";		
+				platformFolder = "assetbundles/android/";		
 				break;
 				
 			// Every platform not listed, including PC, Mac, Linux and CasualPortal, uses the pc
 			// folder. The position of default among the case labels does not change which one
 			// matches.
 			default:
-				platformResolution = "assetbundles/pc/";
+				platformFolder = "assetbundles/pc/";
 				break;
 			
 			// all web builds can be treated as a webplayer build
@@ -431,15 +431,15 @@ public static class Globals
 			case NorvitiaPlatform.PlatformType.ChromeWebStore:
 			case NorvitiaPlatform.PlatformType.Web:
 			case NorvitiaPlatform.PlatformType.Facebook:
-				platformResolution = "assetbundles/webplayer/";			
+				platformFolder = "assetbundles/webplayer/";			
 				break;
 
 			case NorvitiaPlatform.PlatformType.WindowsUniversal:
-				platformResolution = "assetbundles/windowsuniversal/";
+				platformFolder = "assetbundles/windowsuniversal/";
 				break;
 				
 			case NorvitiaPlatform.PlatformType.Blackberry:
-				platformResolution = "assetbundles/blackberry/";
+				platformFolder = "assetbundles/blackberry/";
 				break;
 		}
 		
@@ -459,7 +459,7 @@ public static class Globals
 		}
 		// Only CasualPortal builds take their base path from AssetBundleManager. All others use
 		// GetAssetBundleUrlConst.
-		return (forceUrlNotToPlatform ? baseUrl : AssetBundleManager.GetPath(false)) + platformResolution + PREFIX_ASSETBUNDLES + key + platformName + version + ".unity3d";
+		return (forceUrlNotToPlatform ? baseUrl : AssetBundleManager.GetPath(false)) + platformFolder + PREFIX_ASSETBUNDLES + key + platformName + version + ".unity3d";
 	}
 	
 	public static string GetAssetBundleUrlConst()
@@ -555,8 +555,8 @@ public static class Globals
 	/// </summary>
 	public static float GetDateTimeNowAsMinutes()
 	{
-		DateTime sub = new DateTime(2014, 1, 1);
-		TimeSpan span = (DateTime.Now - sub);
+		DateTime referenceDate = new DateTime(2014, 1, 1);
+		TimeSpan span = (DateTime.Now - referenceDate);
 		return (float)span.TotalMinutes;
 	}
 	
@@ -825,14 +825,14 @@ public static class Globals
 			// already there, so don't need to scale
 			thetk2dCamera.resolutionOverride[0].autoScaleMode = tk2dCameraResolutionOverride.AutoScaleMode.None;			
 			// For example, 1536 / 768 gives scale 2 and 768 / 768 gives scale 1.
-			thetk2dCamera.resolutionOverride[0].scale = (float)theCamera.pixelHeight / 768;
+			thetk2dCamera.resolutionOverride[0].scale = theCamera.pixelHeight / 768;
 		}
 		else if ((theCamera.pixelWidth == 1024 && theCamera.pixelHeight == 720)
 		  || (theCamera.pixelWidth == 2048 && theCamera.pixelHeight == 1440))
 		{
 			// already there, so don't need to scale
 			thetk2dCamera.resolutionOverride[0].autoScaleMode = tk2dCameraResolutionOverride.AutoScaleMode.None;			
-			thetk2dCamera.resolutionOverride[0].scale = (float)theCamera.pixelHeight / 720;
+			thetk2dCamera.resolutionOverride[0].scale = theCamera.pixelHeight / 720;
 		}
 		else
 		{
@@ -908,16 +908,16 @@ public static class Globals
 				}
 			}
 		}
-		var tmpCollider = colliderComponent as BoxCollider;
-		if (tmpCollider != null)
+		var boxCollider = colliderComponent as BoxCollider;
+		if (boxCollider != null)
 		{
 			// Only x and y are taken from the artwork. The box keeps its own depth and z center so
 			// its place in the click order does not change.
-			combinedBounds.size = new Vector3(combinedBounds.size.x, combinedBounds.size.y, tmpCollider.size.z);
-			combinedBounds.center = new Vector3(combinedBounds.center.x, combinedBounds.center.y, tmpCollider.center.z);
+			combinedBounds.size = new Vector3(combinedBounds.size.x, combinedBounds.size.y, boxCollider.size.z);
+			combinedBounds.center = new Vector3(combinedBounds.center.x, combinedBounds.center.y, boxCollider.center.z);
 				
-			tmpCollider.size = combinedBounds.size;
-			tmpCollider.center = combinedBounds.center;
+			boxCollider.size = combinedBounds.size;
+			boxCollider.center = combinedBounds.center;
 		}
 		var sphereCollider = colliderComponent as SphereCollider;
 		if (sphereCollider != null)

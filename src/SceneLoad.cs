@@ -245,17 +245,17 @@ public class SceneLoad : MonoBehaviour
         path = "/Raw";
 #endif
 
-            string imgFile1 = Application.dataPath + path + LOGO_PATH + LOGO_PATH_PREFIX + curIndex.ToString();
+            string imageFileBase = Application.dataPath + path + LOGO_PATH + LOGO_PATH_PREFIX + curIndex.ToString();
 
-            if (File.Exists(imgFile1 + ".png"))
+            if (File.Exists(imageFileBase + ".png"))
             {
                 stopScanning = false;
-                part.imageFile = imgFile1 + ".png";
+                part.imageFile = imageFileBase + ".png";
             }
-            else if (File.Exists(imgFile1 + ".jpg"))
+            else if (File.Exists(imageFileBase + ".jpg"))
             {
                 stopScanning = false;
-                part.imageFile = imgFile1 + ".jpg";
+                part.imageFile = imageFileBase + ".jpg";
             }
 
             if (part.imageFile != String.Empty)

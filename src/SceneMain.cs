@@ -154,7 +154,7 @@ public class SceneMain : MonoBehaviour
 	/// </summary>
 	private void OnApplicationPause(bool paused)
 	{
-		bool data = false;
+		bool overlayFading = false;
 		if (paused)
 		{
 			if (Globals.TheSavegame != null)
@@ -198,14 +198,14 @@ public class SceneMain : MonoBehaviour
 						FadeOutOverlayBlack();
 						// Marks that the fade tween owns the overlay now. Without this, the
 						// SetActive(false) below would cut the fade short.
-						data = true;
+						overlayFading = true;
 					}
 				}
 			}
 			
 			NorvitiaNetwork.Instance.CheckFeed(true);
 
-			if (data == false && SpriteOverlayBlackBackground != null)
+			if (overlayFading == false && SpriteOverlayBlackBackground != null)
 			{
 				SpriteOverlayBlackBackground.gameObject.SetActive(false);
 			}
@@ -461,9 +461,7 @@ public class SceneMain : MonoBehaviour
 					ThePacksBehaviour.UpdateProgressGroup();
 					
 					PackDataBase pdb = ThePacksBehaviour.FindItemInPackDataBaseList(ThePacksBehaviour.CurrentPackDataGroup.ListChildren, Globals.TheOptions.PreviousProgress);
-					PackDataItem pdi = pdb == null ? null : pdb as PackDataItem;
-					
-					ThePacksBehaviour.CurrentPackDataItem = pdi;
+					ThePacksBehaviour.CurrentPackDataItem = pdb as PackDataItem;
                     
 				}
 
@@ -705,10 +703,9 @@ public class SceneMain : MonoBehaviour
 
     public void AnalyticsLogEvent(string name, string parameter)
     {
-        string eventName = name;
         Dictionary<string, object> eventParameter = new Dictionary<string, object> {{ "Parameter", parameter }};
         
-        UnityAnalyticsLogEventWithParameters(eventName, eventParameter);
+        UnityAnalyticsLogEventWithParameters(name, eventParameter);
     }
     
     /// <summary>

@@ -97,9 +97,9 @@ public class TweenSequence
 		}
 	}
 	
-	public void TweenComplete(AbstractGoTween at)
+	public void TweenComplete(AbstractGoTween tween)
 	{
-		GoTween goTween = at as GoTween;
+		GoTween goTween = tween as GoTween;
 		if ( goTween != null )
 		{
 			// A tween that is already destroyed is not destroyed again.
