@@ -168,7 +168,7 @@ public class CreditsBehaviour : NorvitiaPanel
         if ( text.Equals( "email" ) )
         {
             Globals.TheSavegame.Save( true );
-            Prime31.EtceteraAndroid.showEmailComposer( "questions@studio.example", Globals.GAMENAME + " - Save", "Save:\n\n'" + Globals.TheSavegame.GetSaveAsString() + "'\n\nDevice: " + SystemInfo.deviceModel + ", " + SystemInfo.operatingSystem + "\nVersion: 1.1.9 - " + 30 + "\n\nEnd.", false );
+            Prime31.EtceteraAndroid.showEmailComposer( "questions@studio.example", Globals.GAMENAME + " - Save", "Save:\n\n'" + Globals.TheSavegame.GetSaveAsString() + "'\n\nDevice: " + SystemInfo.deviceModel + ", " + SystemInfo.operatingSystem + "\nVersion: " + Globals.VERSION + " - " + Globals.VERSIONCODE + "\n\nEnd.", false );
             return true;
         }
 

@@ -76,11 +76,11 @@ public class NorvitiaAdSystem
 	public string GetNextAdSystem(string current)
 	{
 		string systems = GetSupportedSystems();
-		string[] sa = OnlineOptions.interstitialsetup2.Trim().ToLower().Split(new string[]{","},  StringSplitOptions.RemoveEmptyEntries);
+		string[] listedSystems = OnlineOptions.interstitialsetup2.Trim().ToLower().Split(new string[]{","},  StringSplitOptions.RemoveEmptyEntries);
 
 		if (string.IsNullOrEmpty(current))
 		{
-			foreach (string quickAdSystem in sa)
+			foreach (string quickAdSystem in listedSystems)
 			{
 				if (systems.Contains(quickAdSystem))
 				{
@@ -92,7 +92,7 @@ public class NorvitiaAdSystem
 		{
 			bool found = false;
 
-			foreach (string quickAdSystem in sa)
+			foreach (string quickAdSystem in listedSystems)
 			{
 				if (found)
 				{
@@ -113,17 +113,17 @@ public class NorvitiaAdSystem
 
 
 	/// <summary>
-	/// Tries up to 30 random picks and never returns "random" itself; an empty remote list makes sa
-	/// empty and Range(0, 0) returns 0, so indexing sa throws.
+	/// Tries up to 30 random picks and never returns "random" itself; an empty remote list makes
+	/// listedSystems empty and Range(0, 0) returns 0, so indexing listedSystems throws.
 	/// </summary>
 	public string GetRandomAdSystem()
 	{
 		string systems = GetSupportedSystems();
-		string[] sa = OnlineOptions.interstitialsetup2.Trim().ToLower().Split(new string[]{","},  StringSplitOptions.RemoveEmptyEntries);
+		string[] listedSystems = OnlineOptions.interstitialsetup2.Trim().ToLower().Split(new string[]{","},  StringSplitOptions.RemoveEmptyEntries);
 
 		for (int a = 0; a < 30; ++a)
 		{
-			string quickAdSystem = sa[UnityEngine.Random.Range(0, sa.GetUpperBound(0) + 1)];
+			string quickAdSystem = listedSystems[UnityEngine.Random.Range(0, listedSystems.GetUpperBound(0) + 1)];
 			if (systems.Contains(quickAdSystem))
 			{
 				if (quickAdSystem != AD_SYSTEM_RANDOM)

@@ -89,7 +89,7 @@ public class NorvitiaExceptionHandler : MonoBehaviour
 		form.AddField("Data", data);
 
 		form.AddField("Product", Globals.GAMENAME + " - " + NorvitiaPlatform.platformType.ToString());
-        form.AddField("Version", "1.1.9 - " + 30);
+        form.AddField("Version", Globals.VERSION + " - " + Globals.VERSIONCODE);
 
 		form.AddField("DeviceModel", SystemInfo.deviceModel);
 		form.AddField("DeviceType", SystemInfo.deviceType.ToString());

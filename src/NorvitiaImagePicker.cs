@@ -101,18 +101,18 @@ public class NorvitiaImagePicker : MonoBehaviour
 		if(SceneMain.Instance.ThePuzzle.MaterialPuzzlePreview.mainTexture != null && !string.IsNullOrEmpty(path))
 		{
 			Texture2D theTexture = SceneMain.Instance.ThePuzzle.MaterialPuzzlePreview.mainTexture as Texture2D;
-			byte[] pngShot = theTexture.EncodeToJPG(90);
+			byte[] jpgBytes = theTexture.EncodeToJPG(90);
 			
-			if(pngShot != null)
+			if(jpgBytes != null)
 			{
 				string dir = Path.GetDirectoryName(path);
 				if(Directory.Exists(dir) == false)
 					Directory.CreateDirectory(dir);
 				
-				File.WriteAllBytes(path, pngShot);
+				File.WriteAllBytes(path, jpgBytes);
 			}
 			
-			pngShot = null;
+			jpgBytes = null;
 			theTexture = null;
 		}
 	}
@@ -127,16 +127,16 @@ public class NorvitiaImagePicker : MonoBehaviour
 		GC.Collect();
 		
 		// Select image path
-		string it = SceneMain.Instance.TheFinishedMenuBehaviour.sharePuzzleFile;
+		string puzzleFile = SceneMain.Instance.TheFinishedMenuBehaviour.sharePuzzleFile;
 		string imgPath = Application.persistentDataPath + "/puzzle.jpg";
 		
-		if(string.IsNullOrEmpty(it) || ((!string.IsNullOrEmpty(it) && File.Exists(it) == false)))
+		if(string.IsNullOrEmpty(puzzleFile) || ((!string.IsNullOrEmpty(puzzleFile) && File.Exists(puzzleFile) == false)))
 		{
 			PreviewTextureSave(imgPath);
 		}
 		else
 		{
-			File.Copy(it, imgPath, true);
+			File.Copy(puzzleFile, imgPath, true);
 		}
 		
 		// Selected image exists? (sanity check if the above texture loading failed)
@@ -160,16 +160,16 @@ public class NorvitiaImagePicker : MonoBehaviour
 		Resources.UnloadUnusedAssets();
 		GC.Collect();
 		
-		string it = SceneMain.Instance.TheFinishedMenuBehaviour.sharePuzzleFile;
+		string puzzleFile = SceneMain.Instance.TheFinishedMenuBehaviour.sharePuzzleFile;
 		string imgPath = Application.persistentDataPath + "/puzzle.jpg";
 		
-		if(string.IsNullOrEmpty(it) || ((!string.IsNullOrEmpty(it) && File.Exists(it) == false)))
+		if(string.IsNullOrEmpty(puzzleFile) || ((!string.IsNullOrEmpty(puzzleFile) && File.Exists(puzzleFile) == false)))
 		{
 			PreviewTextureSave(imgPath);
 		}
 		else
 		{
-			File.Copy(it, imgPath, true);
+			File.Copy(puzzleFile, imgPath, true);
 		}
 
 		if(File.Exists(imgPath))
