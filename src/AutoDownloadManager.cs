@@ -39,16 +39,16 @@ public class AutoDownloadManager : PackDownloadManager
     }
 
 
-    public void DownloadSingleItem( PackDataBase pdi )
+    public void DownloadSingleItem( PackDataBase pdb )
     {
-        string url = pdi.GetDownloadUrl( false, false );
-        DownloadItem( url, pdi, false, false, false, true, false, null, null, null, null );
+        string url = pdb.GetDownloadUrl( false, false );
+        DownloadItem( url, pdb, false, false, false, true, false, null, null, null, null );
     }
 
-    public void DownloadSingleItemPreview( PackDataBase pdi )
+    public void DownloadSingleItemPreview( PackDataBase pdb )
     {
-        string url = pdi.GetDownloadUrl( true, false );
-        DownloadItem( url, pdi, true, false, false, true, false, null, null, null, null );
+        string url = pdb.GetDownloadUrl( true, false );
+        DownloadItem( url, pdb, true, false, false, true, false, null, null, null, null );
     }
 
     public void DownloadAllUrls( string[] urls, Action theOnComplete )

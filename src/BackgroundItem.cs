@@ -93,12 +93,12 @@ public class BackgroundItem : MonoBehaviour
 
     private void OnClick( tk2dUIItem theUIItem )
     {
-        Vector3 position = Globals.GetMousePosition( 0f ) - this.downPosition;
+        Vector3 delta = Globals.GetMousePosition( 0f ) - this.downPosition;
 
         float   pixelAdapt    = SceneMain.Instance.CameraGame.pixelHeight / SceneMain.Instance.tk2dCameraGame.ScreenExtents.height;
-        float   MOVE_LENGTH_2 = BackgroundItem.MOVE_LENGTH * pixelAdapt;
+        float   scaledMoveLength = BackgroundItem.MOVE_LENGTH * pixelAdapt;
 
-        if ( Mathf.Abs( position.x ) < MOVE_LENGTH_2 && Mathf.Abs( position.y ) < MOVE_LENGTH_2 )
+        if ( Mathf.Abs( delta.x ) < scaledMoveLength && Mathf.Abs( delta.y ) < scaledMoveLength )
         {
             if ( null == tk2dUIScrollableArea.ActiveSwipeList || tk2dUIScrollableArea.ActiveSwipeList == SceneMain.Instance.TheOptionsBehaviour.ScrollableAreaBackground )
                 SceneMain.Instance.TheOptionsBehaviour.SelectedBackground( this );

@@ -151,10 +151,10 @@ public class LoadingGameBehaviour : NorvitiaPanel
 				step = 200;
 				step++;
 				// Keys look like "s.s.<ID>.size", "s.s.<ID>.rotation" and "s.s.<ID>.pieceset".
-				string durSaved = "s.s." + SceneMain.Instance.ThePuzzle.CurrentPackDataItem.ID + ".";
+				string savePrefix = "s.s." + SceneMain.Instance.ThePuzzle.CurrentPackDataItem.ID + ".";
 				step++;
 				
-				int theSizeIndex = Globals.TheSavegame.save.GetInt(durSaved + "size", 2); // save default as index 2, not the actual size
+				int theSizeIndex = Globals.TheSavegame.save.GetInt(savePrefix + "size", 2); // save default as index 2, not the actual size
 				step++;
 				
 				// The saved value is a size index, so it must be resolved through
@@ -162,10 +162,10 @@ public class LoadingGameBehaviour : NorvitiaPanel
 				SceneMain.Instance.ThePacksBehaviour.SetPuzzleSizeIndex(theSizeIndex);
 				step++;
 				
-				SceneMain.Instance.ThePacksBehaviour.ToggleRotate.IsOn = Globals.TheSavegame.save.GetInt(durSaved + "rotation", 0) == 1;
+				SceneMain.Instance.ThePacksBehaviour.ToggleRotate.IsOn = Globals.TheSavegame.save.GetInt(savePrefix + "rotation", 0) == 1;
 				step++;
 				
-				SceneMain.Instance.ThePuzzle.pieceSet = Globals.TheSavegame.save.GetInt(durSaved + "pieceset", 0);
+				SceneMain.Instance.ThePuzzle.pieceSet = Globals.TheSavegame.save.GetInt(savePrefix + "pieceset", 0);
 			}
 			else
 			{
@@ -257,7 +257,7 @@ public class LoadingGameBehaviour : NorvitiaPanel
 	/// Returns the player to the pack options with an OK message and logs the phase letter, step,
 	/// set, size, pack ID and texture size (-1 when there is no texture).
 	/// </summary>
-	private void HandleLoadException(System.Exception ex, string where, int line, string pieceSet, int size)
+	private void HandleLoadException(System.Exception ex, string where, int step, string pieceSet, int size)
 	{
 		// Log and show error, make the user choose another pack or set for now
 		SceneMain.Instance.ThePacksBehaviour.isLoadingGame = false;
@@ -268,7 +268,7 @@ public class LoadingGameBehaviour : NorvitiaPanel
 							Globals.TextManager.GetText("OK", string.Empty), 
 							string.Empty, string.Empty, null, false);
 		
-		string errDetail = string.Format("{0}, {1}, {2}, {3}, {4}, Texture:{5}x{6}", where, line, pieceSet, size, 
+		string errDetail = string.Format("{0}, {1}, {2}, {3}, {4}, Texture:{5}x{6}", where, step, pieceSet, size, 
 			SceneMain.Instance.ThePacksBehaviour.CurrentPackDataItem == null ? "NULL" : SceneMain.Instance.ThePacksBehaviour.CurrentPackDataItem.ID,
 			SceneMain.Instance.ThePuzzle.TexturePuzzle == null ? -1 : SceneMain.Instance.ThePuzzle.TexturePuzzle.width, 
 			SceneMain.Instance.ThePuzzle.TexturePuzzle == null ? -1 : SceneMain.Instance.ThePuzzle.TexturePuzzle.height);

@@ -47,10 +47,9 @@ public class PackDataItem : PackDataBase {
 	/// give 101.
 	/// </summary>
 	public int GetSaveInt() {
-		int num = ((CompletedStars[2] ? 1 : 0) * 1) +
+		return ((CompletedStars[2] ? 1 : 0) * 1) +
 			((CompletedStars[1] ? 1 : 0) * 10) + 
 			((CompletedStars[0] ? 1 : 0) * 100);
-		return num;
 	}
 	
 	/// <summary>

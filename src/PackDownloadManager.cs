@@ -267,7 +267,7 @@ public class PackDownloadManager : MonoBehaviour
 		if(currentItem == null) return false;
 		if(currentItem.isDontProcess) return true;
 		// Sides under 100 pixels fail, except for items with isDontProcess set.
-		if(t.width < CLEAN_MEMORY || t.height < CLEAN_MEMORY) return false;
+		if(t.width < 100 || t.height < 100) return false;
 		if(!currentItem.isFeatured && !currentItem.isPreview && !currentItem.isRecommended && !CheckMainTextureSize(t)) return false;
 		return true;
 	}

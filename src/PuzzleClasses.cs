@@ -24,8 +24,7 @@ public class PieceDrag
 		Vector2 vec = new Vector2(PieceSize.extents.x / 2f, PieceSize.extents.y / 2f);
 		Rect screenExtents = SceneMain.Instance.tk2dCameraGame.ScreenExtents;
 		// Centered on the origin; e.g. screen 1000 wide, extents.x 100 gives x from -450 to 450.
-		Rect rect = new Rect(-(screenExtents.width / 2f - vec.x), -(screenExtents.height / 2f - vec.y), screenExtents.width - vec.x * 2f, screenExtents.height - vec.y * 2f);
-		return rect;
+		return new Rect(-(screenExtents.width / 2f - vec.x), -(screenExtents.height / 2f - vec.y), screenExtents.width - vec.x * 2f, screenExtents.height - vec.y * 2f);
 	}
 
 	/// <summary>
@@ -77,7 +76,7 @@ public class PieceDrag
 				Vector3 min = new Vector3(currentPiece.trans.localPosition.x * theScale, currentPiece.trans.localPosition.y * theScale, 0f);
 				Vector3 max = min;
 
-				RotatePoints(currentRotation, ref min, ref max, (float)currentPiece.SpritePiece.CurrentSprite.boundsData[1].x * theScale, (float)currentPiece.SpritePiece.CurrentSprite.boundsData[1].y * theScale);
+				RotatePoints(currentRotation, ref min, ref max, currentPiece.SpritePiece.CurrentSprite.boundsData[1].x * theScale, currentPiece.SpritePiece.CurrentSprite.boundsData[1].y * theScale);
 
 				// i == 0 seeds the extremes from the first piece; if that entry is null, the zeros
 				// remain and take part in the min and max.

@@ -158,12 +158,12 @@ public class PuzzlePiece : NorvitiaMonoBehaviour
 
 			List<PuzzlePiece> list = new List<PuzzlePiece>();
 			list.Add(this);
-			PieceDrag piece = new PieceDrag(-1, this, list);
+			PieceDrag pd = new PieceDrag(-1, this, list);
 			// The size is computed at MaxZoomOut, and the center is divided back by it before
 			// TransformPoint to get local units.
-			piece.CalculateSize(Vector3.zero, 0, SceneMain.Instance.ThePuzzle.MaxZoomOut);
+			pd.CalculateSize(Vector3.zero, 0, SceneMain.Instance.ThePuzzle.MaxZoomOut);
 
-			Vector3 aroundPoint = SceneMain.Instance.ThePuzzle.TransformPieces.TransformPoint(piece.PieceSize.center * (1f / SceneMain.Instance.ThePuzzle.MaxZoomOut));
+			Vector3 aroundPoint = SceneMain.Instance.ThePuzzle.TransformPieces.TransformPoint(pd.PieceSize.center * (1f / SceneMain.Instance.ThePuzzle.MaxZoomOut));
 
 			SceneMain.Instance.ThePuzzle.ListRotation.Add(new RotationItem(this.trans, aroundPoint, 0.25f, GetRotationValue().z, this, null));
 			IsRotating = true;
@@ -191,8 +191,7 @@ public class PuzzlePiece : NorvitiaMonoBehaviour
 	/// </summary>
 	public string GetPieceTypeString()
 	{
-		string result = GetSideTypeString(SideLeft) + GetSideTypeString(SideTop) + GetSideTypeString(SideRight) + GetSideTypeString(SideBottom);
-		return result;
+		return GetSideTypeString(SideLeft) + GetSideTypeString(SideTop) + GetSideTypeString(SideRight) + GetSideTypeString(SideBottom);
 	}
 
 	public string GetSideTypeString(SIDE_TYPE type)
