@@ -177,9 +177,7 @@ public class FinishedMenuBehaviour : NorvitiaPanel {
 	/// animation, stars already held are shown as they are.
 	/// </summary>
 	public void Show(bool[] newStars, bool setIsTutorialPuzzle) {
-        bool noCurrentPackDataItem = SceneMain.Instance.ThePacksBehaviour.CurrentPackDataItem == null;
-
-		if(!noCurrentPackDataItem) {
+		if(SceneMain.Instance.ThePacksBehaviour.CurrentPackDataItem != null) {
 			StarCompleted1.gameObject.SetActive(SceneMain.Instance.ThePacksBehaviour.CurrentPackDataItem.CompletedStars[0]);
 			StarCompleted2.gameObject.SetActive(SceneMain.Instance.ThePacksBehaviour.CurrentPackDataItem.CompletedStars[1]);
 			StarCompleted3.gameObject.SetActive(SceneMain.Instance.ThePacksBehaviour.CurrentPackDataItem.CompletedStars[2]);

@@ -102,15 +102,15 @@ public class GoalList : NorvitiaPanel
 		}
 		
 		// The button stays visible only when a leaderboard service is present.
-		bool legit = false;
+		bool hasLeaderboards = false;
 		if(KxGameSocial.Instance.HasGameCenter()){
 			GoButtonLeaderBoards.SetActive(true);
 			LabelButtonLeaderboards.text = "GameCenter";
 			LabelButtonLeaderboards.Commit();
-			legit = true;
+			hasLeaderboards = true;
 		}
 		
-		if(legit==false){
+		if(hasLeaderboards==false){
 			GoButtonLeaderBoards.SetActive(false);
 		}
 		

@@ -502,7 +502,7 @@ public class GoalManager
                             // The numbering wraps. Once the incremented value reaches 999 it is
                             // taken as 1, so previous 998 followed by current 1 counts as
                             // consecutive.
-                            if (previousNumInt >= 999)
+                            if (previousNumInt >= PacksBehaviour.NUM_DAILY)
                             {
                                 previousNumInt = 1;
                             }
@@ -542,7 +542,7 @@ public class GoalManager
 
             // The delay from now, so a reminder from a night or early-morning finish comes at 11:00.
             // Only the delay is passed to the scheduler.
-            TimeSpan nowDTPlus48Hoursminusnow = nowPlus48Hours.Subtract(dateNow);
+            TimeSpan notificationDelay = nowPlus48Hours.Subtract(dateNow);
 
             // The previous reminder is cancelled first so that only one daily reminder is pending.
             // Its ID is kept in options for the next call.
@@ -554,7 +554,7 @@ public class GoalManager
             if (Globals.TheOptions.Notifications)
             {
                 string txtNotification = Globals.TextManager.GetText("notification daily", string.Empty);
-                Prime31.AndroidNotificationConfiguration config = new Prime31.AndroidNotificationConfiguration((long)nowDTPlus48Hoursminusnow.TotalSeconds, Globals.GAMENAME,
+                Prime31.AndroidNotificationConfiguration config = new Prime31.AndroidNotificationConfiguration((long)notificationDelay.TotalSeconds, Globals.GAMENAME,
                    txtNotification, txtNotification);
                 config.extraData = "notification daily";
                 config.sound = false;

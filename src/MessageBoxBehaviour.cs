@@ -148,8 +148,8 @@ public class MessageBoxBehaviour : MonoBehaviour
 			}
 			case MSGBOX_TYPE.RATE:
 			{
-				// The "#" placeholder is replaced with 12.
-				LabelMessageRate.text = Globals.TextManager.GetText(OnlineOptions.showrating == 2 ? "rate message v2" : "rate message", string.Empty).Replace("#", 12.ToString());
+				// The "#" placeholder is replaced with the rate pack's puzzle count.
+				LabelMessageRate.text = Globals.TextManager.GetText(OnlineOptions.showrating == 2 ? "rate message v2" : "rate message", string.Empty).Replace("#", PacksBehaviour.NUM_RATE.ToString());
 				LabelMessageRate.maxChars = LabelMessageRate.text.Length;
 				LabelMessageRate.Commit();
 				

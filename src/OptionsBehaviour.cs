@@ -183,12 +183,12 @@ public class OptionsBehaviour : NorvitiaPanel
 		items.Sort((Transform x, Transform y) => x.name.CompareTo(y.name));
 		for (int i = 0; i < items.Count; i++)
 		{
-			Transform transform = items[i];
+			Transform row = items[i];
 			// Rows destroyed in Awake or hidden with SetActive(false) are skipped, so the
 			// remaining rows close up without gaps.
-			if (transform != null && transform.gameObject.activeSelf)
+			if (row != null && row.gameObject.activeSelf)
 			{
-				transform.localPosition = new Vector3(0f, positionY, 0f);
+				row.localPosition = new Vector3(0f, positionY, 0f);
 				positionY -= ITEM_HEIGHT;
 				itemCount++;
 			}

@@ -65,9 +65,9 @@ public class ShareListBehaviour : NorvitiaPanel
 					unity = jc.GetStatic<UnityEngine.AndroidJavaObject>("currentActivity");
 				}
 				
-				using (UnityEngine.AndroidJavaObject nax = new UnityEngine.AndroidJavaObject("com.toystudio.moregames.MoreGames", unity))
+				using (UnityEngine.AndroidJavaObject moreGames = new UnityEngine.AndroidJavaObject("com.toystudio.moregames.MoreGames", unity))
 				{
-					nax.Call("showMoreGamesPage");
+					moreGames.Call("showMoreGamesPage");
 				}
 			}
 		}

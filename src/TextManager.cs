@@ -35,20 +35,20 @@ public class TextManager
 		TextAsset myFile = Resources.Load<TextAsset>("text/" + file);
 		lines = myFile.text.Split( new[] { NEWLINE }, StringSplitOptions.None );
 		
-		int t = 0;
-		int t_count = lines.GetUpperBound(0);
+		int lineIndex = 0;
+		int lastLineIndex = lines.GetUpperBound(0);
 		// Capacity estimate. For example, 200 lines gives 110.
 		textList = new Dictionary<string, TextCoreItem>(lines.Length / 2 + 10);
 		
-		while ( t < t_count )
+		while ( lineIndex < lastLineIndex )
 		{
 			textCoreItem = new TextCoreItem();
 			
-			line = lines[t];
+			line = lines[lineIndex];
 			textCoreItem.ID = line.Substring(1, line.Length - 2 ).ToUpper();
-			t++;
+			lineIndex++;
 			
-			line = lines[t];
+			line = lines[lineIndex];
 			while ( !line.StartsWith("[") )
 			{
 				if ( textCoreItem.text != string.Empty )
@@ -58,14 +58,14 @@ public class TextManager
 				}
 				textCoreItem.text = textCoreItem.text + line;
 				
-				t++;
-				if ( t > t_count )
+				lineIndex++;
+				if ( lineIndex > lastLineIndex )
 				{
 					line = string.Empty;
 					break;
 				}
 				
-				line = lines[t];
+				line = lines[lineIndex];
 			}
 			
 			// Strips trailing line breaks, such as blank lines before the next header.
@@ -111,9 +111,9 @@ public class TextManager
 	public void ReplaceOnAll(string find, string replace)
 	{
 		TextCoreItem containerTextItem;
-		foreach (KeyValuePair<string, TextCoreItem> textCoreItem in textList)
+		foreach (KeyValuePair<string, TextCoreItem> entry in textList)
 		{
-			containerTextItem = textCoreItem.Value as TextCoreItem;
+			containerTextItem = entry.Value;
 			if ( containerTextItem != null )
 			{
 				containerTextItem.text = containerTextItem.text.Replace(find, replace);
