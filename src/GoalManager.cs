@@ -535,7 +535,7 @@ public class GoalManager
             System.DateTime dtAtLeast11 = dateNow;
             if (dtAtLeast11.Hour < 10 || dtAtLeast11.Hour > 22) // keep it reasonable for user
             {
-                dtAtLeast11 = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 11, 0, 0, DateTime.Now.Kind);
+                dtAtLeast11 = new DateTime(dateNow.Year, dateNow.Month, dateNow.Day, 11, 0, 0, dateNow.Kind);
             }
 
             System.DateTime nowPlus48Hours = dtAtLeast11.AddHours(48);

@@ -367,7 +367,7 @@ public class SceneMain : MonoBehaviour
         // counted from now, so reminders from a night launch come at 11:00.
         if (timeNow.Hour < 10 || timeNow.Hour > 22)
         {
-            timeNow = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 11, 0, 0, DateTime.Now.Kind);
+            timeNow = new DateTime(dateNow.Year, dateNow.Month, dateNow.Day, 11, 0, 0, dateNow.Kind);
         }
 
         TimeSpan diffTimeWeekly = timeNow.AddDays(7).Subtract(dateNow);
